@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+using VelriNex;
+
+/// <summary>
+/// Shows the selected memory event image, "_0" normally and "_1" while App.isDestroyedBGChange is
+/// set.
+/// </summary>
+public class OmoideScreenBGChanger : MonoBehaviour
+{
+	Image anim;
+	bool isChange = false;
+	int popupID = 0;
+
+	// Use this for initialization
+	void Start()
+	{
+		anim = GetComponent<Image>();
+		// Opens on the current stage's event and always starts on the "_0" image.
+		App.selectOmoideID = App.stage;
+		App.isDestroyedBGChange = false;
+
+		anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
+		}
+
+	// Update is called once per frame
+	void Update()
+	{
+		// popupID starts at 0, so the first Update reloads the image once even though Start
+		// already set it.
+		if(popupID != App.selectOmoideID){
+			anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
+			popupID = App.selectOmoideID;
+		}
+
+		// Changing the selected event reloads "_0", but isChange still holds the old flag, so the
+		// next flip still loads the right variant.
+		if(isChange != App.isDestroyedBGChange){
+			if (isChange == false && App.isDestroyedBGChange == true) {
+				anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_1", App.selectOmoideID));
+			}
+			else {
+				anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
+			}
+			isChange = App.isDestroyedBGChange;
+		}
+	}
+}
