@@ -116,7 +116,7 @@ public class MiniMonoBehaviour : MonoBehaviour {
 
 		loopcnt = 0;
 		while (isExit) {
-			User.GetData<int>("l", out l);
+			User.GetData("l", out l);
 			loopcnt++;
 			// A frame stops after 1024 steps, so a GOTO or IF cycle without EXIT cannot hang the
 			// game. A jump outside the script also ends the run.
@@ -178,7 +178,7 @@ public class MiniMonoBehaviour : MonoBehaviour {
 	void C03_IF() {
 		bool flg = false;
 		int targetL = 0;
-		User.GetData<bool>(token[l][2], out flg);
+		User.GetData(token[l][2], out flg);
 		if (flg) {
 			RetData(token[l][3], out targetL);
 			// Targets are zero-based line indexes, and the run resumes on the line after the

@@ -48,6 +48,12 @@ public class OmoideContents : MonoBehaviour
 		n = n + 1;
 		Image rctImg = obj["RowOmoide"].FindDeep("Row" + n).GetComponent<Image>();
         Button btn = obj["RowOmoide"].FindDeep("Row" + n).GetComponent<Button>();
+        if (btn.onClick.GetPersistentEventCount() == 0) {
+            btn.onClick.AddListener(() => {
+                App.selectOmoideID = n;
+                Util.CreatePopup("Prefab/OmoidePopup", "OmoidePopup");
+            });
+        }
         // Any value of zero or more counts as unlocked; only a negative value hides the icon and
         // disables the button.
         if (omoide[n - 1] >= 0) {

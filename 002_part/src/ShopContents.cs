@@ -88,7 +88,7 @@ public class ShopContents : MonoBehaviour
 						}
 					}
 					else {
-						btnText.text = App.enemyLog[ids[i] - 1, 3] + System.Environment.NewLine + App.Rep("%0%", percentage);
+						btnText.text = App.enemyLog[ids[i] - 1, 3] + System.Environment.NewLine + App.Rep("%0%", new[] { percentage });
 					}
 					btnImage.enabled = true;
 					// Icons are numbered from 1, so enemy number 0 loads "icon_enemy_1".

@@ -46,6 +46,7 @@ public class StoryController : MonoBehaviour
 	{
 
 		Singleton();
+		storycontents.GetComponent<Button>().onClick.AddListener(() => App.isMesBoxClick = true);
 
 	}
 
@@ -270,6 +271,7 @@ public class StoryController : MonoBehaviour
 			App.isInputWait = true;
 
 			GameObject rowObj = Util.CreateGameObject("Prefab/InputRow", "InputRow", storycontents.transform);
+			rowObj.GetComponentInChildren<InputField>().onEndEdit.AddListener(s => { App.username = s; App.isInputWait = false; });
 			rowObj.transform.SetAsFirstSibling();
 
 			// Blocks the story until some other code clears App.isInputWait.
