@@ -17,7 +17,7 @@ public static class Program
             if (a.Length == 0) continue;
             System.Console.WriteLine("> " + line.Trim());
             try { System.Console.WriteLine(Run(a) ?? Usage); }
-            catch (Exception e) { System.Console.WriteLine("failed: " + e.Message); }
+            catch (Exception e) { System.Console.WriteLine("failed: " + e); }
             if (a[0] == "quit") return;
         }
     }

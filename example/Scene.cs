@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The game's one scene, built as Unity would load it: the objects the scripts are attached to or
-/// find by name, with the fields the inspector sets. Each scene area sits where CameraUtility looks.
+/// find by name, with the fields the inspector sets.
 /// </summary>
 public static class Scene
 {
@@ -17,9 +17,9 @@ public static class Scene
         return g;
     }
 
-    static GameObject At(GameObject g, float x, float y, float z = 0f)
+    static GameObject At(GameObject g, float x, float y)
     {
-        g.transform.localPosition = new Vector3(x, y, z);
+        g.transform.localPosition = new Vector3(x, y, 0f);
         return g;
     }
 
@@ -40,13 +40,13 @@ public static class Scene
 
         var root = new GameObject("Scene");
         root.SetActive(false);
-        GameObject cam = At(Obj(root, "MainCamera", typeof(Camera), typeof(CameraUtility)), 320f, -480f, -15f);
+        GameObject cam = Obj(root, "MainCamera", typeof(Camera), typeof(CameraUtility));
         cam.tag = "MainCamera";
-        At(Obj(root, "ScreenShotCamera", typeof(Camera), typeof(ScreenShotCamera)), 320f, -480f, -15f);
+        Obj(root, "ScreenShotCamera", typeof(Camera), typeof(ScreenShotCamera));
 
         // ServerManager comes before Systems and GameContents: its Awake hides them until the settings are in.
         var server = Obj(root, "ServerManager", typeof(ServerManager)).GetComponent<ServerManager>();
-        server.Splash = At(Obj(root, "Splash", typeof(SpriteRenderer), typeof(TitleScreen)), 320f, -480f, -1f);
+        server.Splash = Obj(root, "Splash", typeof(SpriteRenderer), typeof(TitleScreen));
         server.Systems = Obj(root, "Systems");
         server.GameContents = Obj(root, "GameContents");
 
@@ -62,7 +62,7 @@ public static class Scene
         Obj(sys, "InputManager", typeof(InputManager));
 
         // The loading area: LoadingScene reads its children four levels down by name.
-        GameObject window = Obj(Obj(At(Obj(root, "LoadingScene", typeof(LoadingScene)), 5520f, -8300f), "Canvas"), "LoadingWindow", typeof(Image));
+        GameObject window = Obj(Obj(Obj(root, "LoadingScene", typeof(LoadingScene)), "Canvas"), "LoadingWindow", typeof(Image));
         GameObject bar = Obj(window, "ProgressBar");
         for (int i = 1; i <= 8; i++) Obj(bar, "load_gageheart" + i, typeof(Image));
         Obj(window, "ShowDownloadZIP", typeof(Text));
@@ -71,14 +71,15 @@ public static class Scene
         // GameRoot hides its children until the tables are loaded and the loading animation ends.
         GameObject game = Obj(server.GameContents, "GameRoot", typeof(GameRoot));
 
-        GameObject home = At(Obj(game, "HomeScene"), 320f, -480f);
+        GameObject home = Obj(game, "HomeScene");
         Obj(Obj(home, "TouchProd", typeof(SpriteRenderer), typeof(TouchProd)), "chara", typeof(SpriteRenderer));
         Obj(home, "ShowEnemyFlag", typeof(SpriteRenderer), typeof(ShowEnemyFlag));
         Obj(home, "TapAnim", typeof(Animator), typeof(TapAnim));
         Obj(home, "SpecialAnimation", typeof(Animator), typeof(SpecialAnimation));
         Obj(home, "DamageDisp", typeof(DamageDisp)).GetComponent<DamageDisp>().prefab = Resources.Load<GameObject>("Prefab/DamageDispNum");
 
-        // The bubbles (and the ad bubbles, placed in world space) fill the tap area.
+        // Positions only where the code reads them: the bubbles (the ad bubbles in world space) fill the
+        // tap area, the effects fly to tap_status, the mini character spawns its bubbles where it stands.
         GameObject tap = At(Obj(game, "TapScene"), 1620f, -2420f);
         Obj(tap, "HomeSerifCollector");
         Obj(tap, "EffectGetAngerCollector");
@@ -89,10 +90,11 @@ public static class Scene
         var chara = At(Obj(tap, "DispChara", typeof(SpriteRenderer), typeof(DispChara)), 0f, -300f).GetComponent<DispChara>();
         chara.animChangeTime = 0.5f; chara.animTapChangeTime = 0.1f; chara.tapAnimTime = 1f;
 
-        GameObject history = At(Obj(game, "HistoryScene"), 2920f, -4360f);
+        GameObject history = Obj(game, "HistoryScene");
         GameObject status = Obj(history, "StatusContents", typeof(StatusContents));
         Obj(status, "RowDailyWork"); Obj(status, "RowSubStory"); Obj(status, "RowStory");
         Obj(Obj(history, "OmoideContents", typeof(OmoideContents)), "RowOmoide");
+        Obj(history, "OmoideBG", typeof(Image), typeof(OmoideScreenBGChanger));
 
         // Story images and bubbles are placed relative to the controller, in the story area.
         GameObject storyArea = At(Obj(game, "StoryModeScene"), 4220f, -7422f);
@@ -104,7 +106,7 @@ public static class Scene
         story.nowFontSize = 24;
 
         // The header and footer follow the camera from scene to scene.
-        GameObject ui = At(Obj(game, "UI"), 320f, -480f);
+        GameObject ui = Obj(game, "UI");
         cam.GetComponent<CameraUtility>().followObj = new[] { ui };
         GameObject header = Obj(ui, "Header", typeof(GageSuspend));
         GameObject gage = Obj(header, "GageController", typeof(GageController));
@@ -121,10 +123,10 @@ public static class Scene
         Obj(header, "GoalMes", typeof(Text), typeof(GoalMes));
         Obj(header, "SpreadBoostingText", typeof(Text), typeof(SpreadBoostingText));
         Obj(Obj(header, "BoostTime", typeof(LayoutElement), typeof(BoostTime)), "text_boosttime", typeof(Text));
-        Set(Obj(header, "LangText", typeof(Text), typeof(LangText)).GetComponent<LangText>(), "GetLangKey", "download_annotation");
-        GameObject footer = At(Obj(ui, "Footer", typeof(Animator), typeof(Footer)), 0f, -420f);
+        GameObject footer = Obj(ui, "Footer", typeof(Animator), typeof(Footer));
         footer.GetComponent<Animator>().state = "FooterStay";
         Obj(footer, "CaptureTweet", typeof(Image), typeof(Button), typeof(CaptureTweet));
+        Set(Obj(Obj(footer, "bt_home", typeof(Image), typeof(Button)), "LangText", typeof(Text), typeof(LangText)).GetComponent<LangText>(), "GetLangKey", "footer_home");
         Obj(ui, "Console", typeof(Text), typeof(Console));
         var mini = Obj(ui, "MiniMonoBehaviour", typeof(Text), typeof(MiniMonoBehaviour)).GetComponent<MiniMonoBehaviour>();
         mini.startProgram = "0,VAR,mini_clicks,0\n1,UI_TEXT,mini\n2,EXIT";

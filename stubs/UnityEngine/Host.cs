@@ -70,13 +70,9 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             GameObject g = obj as GameObject;
-            if (g == null)
-            {
-                Component c = (Component)obj;
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-                return;
-            }
+            obj.destroyed = true;
+            if (obj is Component) ((Component)obj).gameObject.components.Remove((Component)obj);
+            if (g == null) return;
             foreach (Transform t in Subtree(g.transform).ToList())
             {
                 t.gameObject.destroyed = true;
@@ -300,6 +296,7 @@ namespace UnityEngine
             sb.Append(new string(' ', depth * 2)).Append(t.gameObject.name);
             foreach (Component c in t.gameObject.components)
             {
+                if (c is Behaviour && !((Behaviour)c).enabled || c is Renderer && !((Renderer)c).enabled) continue;
                 Text text = c as Text; TextMesh mesh = c as TextMesh; Image img = c as Image; SpriteRenderer sr = c as SpriteRenderer;
                 if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
                 if (mesh != null && !string.IsNullOrEmpty(mesh.text)) sb.Append(" \"").Append(mesh.text.Replace("\n", "\\n")).Append('"');

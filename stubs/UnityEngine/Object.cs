@@ -9,7 +9,8 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
+        string objName;
+        public virtual string name { get { return objName; } set { objName = value; } }
         internal bool destroyed;
 
         static bool Dead(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -84,7 +85,6 @@ namespace UnityEngine
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
             if (activeInHierarchy) Host.Awake(c);
             return c;
@@ -111,7 +111,10 @@ namespace UnityEngine
                 MethodInfo m = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (m == null || !(c is MonoBehaviour)) continue;
                 found = true;
-                Host.Call(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
+                ParameterInfo[] ps = m.GetParameters();
+                // Typed host input arrives as text: it is converted to the receiver's parameter type.
+                if (value is string && ps.Length == 1 && ps[0].ParameterType != typeof(string)) value = Convert.ChangeType(value, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                Host.Call(c, m, ps.Length == 0 ? null : new[] { value });
             }
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
@@ -122,6 +125,7 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
+        public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public Transform transform { get { return gameObject.transform; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }

@@ -1,0 +1,244 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using UnityEngine;
+using VelriNex;
+using Xunit;
+
+/// <summary>The jobs that rest on the server: boot, event-CG download, tables, stories, chips and background settling.</summary>
+public class ServerJobTests
+{
+    static StringWriter log;
+
+    /// <summary>A fresh start of the whole scene, the server up (or not), the printed lines kept.</summary>
+    static string Boot(bool online = true, string folder = null)
+    {
+        string dir = Harness.Fresh();
+        if (folder != null) Directory.CreateDirectory(Path.Combine(dir, folder));
+        if (online) Harness.Online();
+        log = new StringWriter();
+        System.Console.SetOut(log);
+        App.isInit = false; App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
+        App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isMesBoxClick = false; App.isInputWait = false;
+        App.resumeTimer = 0; App.oldResumeTimer = 0; App.enemyLog = new string[4, 4]; App.username = "";
+        App.item = null; App.serifs = null;
+        Scene.Build();
+        return dir;
+    }
+
+    /// <summary>Boots a first run and waits until story 1 plays and the game's objects have started.</summary>
+    static string Home()
+    {
+        string dir = Boot();
+        Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene", 600));
+        Host.Frames(2);
+        return dir;
+    }
+
+    static void Sync(IEnumerator routine)
+    {
+        bool done = false;
+        ServerManager.instance.StartCoroutine(Then(routine, () => done = true));
+        Assert.True(Host.RunUntil(() => done, 300));
+    }
+    static IEnumerator Then(IEnumerator routine, Action after) { yield return routine; after(); }
+
+    static int Rows() { return GameObject.Find("StoryContents").transform.childCount; }
+
+    /// <summary>Lets only the server's clock through, so the chip requests fail after the time is known.</summary>
+    class TimeOnlyProxy : IWebProxy
+    {
+        readonly Uri server;
+        public TimeOnlyProxy(Uri server) { this.server = server; }
+        public ICredentials Credentials { get; set; }
+        public Uri GetProxy(Uri u) { return new Uri(u.AbsolutePath.StartsWith("/spapp/time") ? server.ToString() : "http://127.0.0.1:1"); }
+        public bool IsBypassed(Uri u) { return false; }
+    }
+
+    [Fact]
+    public void BootBindsSettingsShowsTheGameAndFadesTheTitle()
+    {
+        string dir = Boot();
+        Assert.False(ServerManager.instance.Systems.activeSelf);
+        Assert.True(Host.RunUntil(() => App.isInit, 100));
+        Assert.Equal("1", Server.GetBind("admode"));
+        Assert.True(ServerManager.instance.Systems.activeSelf && ServerManager.instance.GameContents.activeSelf);
+        Assert.True(Host.RunUntil(() => File.Exists(Path.Combine(dir, "share_icon.png")), 100));
+        Assert.True(Directory.Exists(Path.Combine(dir, "Img")) && Directory.Exists(Path.Combine(dir, "zip")));
+        Assert.NotNull(GameObject.Find("Splash"));
+        Assert.True(Host.RunUntil(() => GameObject.Find("Splash") == null, 100));
+        Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
+    }
+
+    [Fact]
+    public void LoadingSceneFetchesTheSplitEventCgJoinsAndUnzipsIt()
+    {
+        string dir = Boot();
+        Assert.True(Host.RunUntil(() => App.isLoadingAnim, 100));
+        Assert.True(Host.RunUntil(() => !App.isLoadingAnim, 300));
+        Assert.True(File.Exists(Path.Combine(dir, "eventcg_0/eventCG_0_1.png")));
+        Assert.Empty(Directory.GetFiles(Path.Combine(dir, "zip"), "*.downloadfile"));
+        Assert.Contains("eventcg_0_3.downloadfile 200", log.ToString());
+        Assert.Contains("eventcg_0_1.downloadfile 200", log.ToString());
+    }
+
+    [Fact]
+    public void AnEventCgAlreadyUnpackedIsNotFetchedAgain()
+    {
+        Boot(true, "eventcg_0");
+        Assert.True(Host.RunUntil(() => App.isLoadingAnim, 100));
+        Assert.True(Host.RunUntil(() => !App.isLoadingAnim, 300));
+        Assert.DoesNotContain("downloadfile", log.ToString());
+    }
+
+    [Fact]
+    public void TablesAndSerifsComeFromTheServerAndAreCached()
+    {
+        string dir = Home();
+        foreach (string t in new[] { "tableItem", "tableProd", "tableGoal", "tableEnemy", "tableSimplePopup", "tableLevelDesign", "tableSubStory" })
+        {
+            Assert.Contains("GET /spapp/zombiegirlAndroid/la_JP/" + t + ".txt 200", log.ToString());
+            Assert.True(File.Exists(Path.Combine(dir, "la_JP/" + t + ".txt")), t);
+        }
+        for (int i = 1; i <= 10; i++) Assert.True(File.Exists(Path.Combine(dir, "la_JP/serif/stage" + i + ".txt")));
+        Assert.Equal(5, App.item.Length);
+        Assert.Equal(60f, App.levelDesign[0][9]);
+    }
+
+    [Fact]
+    public void WithoutTheServerSettingsAreEmptyAndTablesComeFromResources()
+    {
+        string dir = Boot(false);
+        Assert.True(Host.RunUntil(() => App.serifs != null && App.serifs[9] != null, 300));
+        Assert.True(App.isInit && ServerManager.instance.GameContents.activeSelf);
+        Assert.Equal("", Server.GetBind("admode"));
+        Assert.Equal(5, App.item.Length);
+        Assert.False(File.Exists(Path.Combine(dir, "la_JP/tableItem.txt")));
+    }
+
+    [Fact]
+    public void StoryOnePlaysEveryCommandWaitsForClickAndNameThenGoesBack()
+    {
+        Home();
+        Assert.True(Host.RunUntil(() => App.isInputWait, 100));
+        Assert.True(App.isStoryModeAnim);
+        Assert.Equal(2, Rows());
+        Host.Frames(5);
+        Assert.Equal(2, Rows());
+        Assert.Contains("bg_stage [bg_story]", Host.Screen());
+
+        Host.Click("StoryContents");
+        Assert.True(Host.RunUntil(() => GameObject.Find("InputRow") != null, 100));
+        Assert.Contains("chara [story1_chara]", Host.Screen());
+        Assert.Contains("fukidasi1 \"あなたの名前を教えて。\"", Host.Screen());
+        Host.Frames(5);
+        Assert.True(App.isInputWait);
+        Host.TypeText("InputRow", "Hana");
+        Assert.Equal("Hana", App.username);
+        Assert.False(App.isInputWait);
+
+        Assert.True(Host.RunUntil(() => App.isInputWait, 100));
+        Assert.DoesNotContain("[story1_chara]", Host.Screen());
+        Assert.Equal(4, Rows());
+        Assert.Contains("\"Hanaさん、これからよろしくね。\"", Host.Screen());
+        Host.Click("StoryContents");
+        Assert.True(Host.RunUntil(() => !App.isStoryModeAnim, 100));
+        Assert.Equal("HomeScene", App.sceneName);
+    }
+
+    [Fact]
+    public void StoryElevenEndChainsToStoryTwelve()
+    {
+        Home();
+        StoryController.instance.StoryEnd();
+        StoryController.instance.StoryInit(11);
+        Assert.True(Host.RunUntil(() => App.isInputWait && Host.Screen().Contains("第11話"), 100));
+        Host.Click("StoryContents");
+        Assert.True(Host.RunUntil(() => Host.Screen().Contains("第12話"), 100));
+        Assert.Equal(12, App.selectStoryID);
+        Assert.True(App.isStoryModeAnim);
+        Assert.Equal("StoryModeScene", App.sceneName);
+    }
+
+    [Fact]
+    public void ChipsMoveBothWaysThroughTheServer()
+    {
+        Home();
+        User.chip = 30;
+        Sync(ServerManager.instance.LocalToServer());
+        User.chip = 0;
+        Sync(ServerManager.instance.ServerToLocal());
+        Assert.Equal(30, User.chip);
+        bool? paid = null;
+        Sync(ServerManager.instance.SubChip(b => paid = b, 10));
+        Assert.True(paid);
+        User.chip = 0;
+        Sync(ServerManager.instance.ServerToLocal());
+        Assert.Equal(20, User.chip);
+    }
+
+    [Fact]
+    public void SubChipRefusesWhenShortAndServerFailuresShowTheErrorDialog()
+    {
+        Home();
+        User.chip = 5;
+        Sync(ServerManager.instance.LocalToServer());
+        bool? paid = null;
+        Sync(ServerManager.instance.SubChip(b => paid = b, 10));
+        Assert.False(paid);
+        Assert.Equal(5, User.chip);
+
+        string title = "[dialog] " + App.Rep(App.GetLang("server_error_title"));
+        WebRequest.DefaultWebProxy = new TimeOnlyProxy(((WebProxy)WebRequest.DefaultWebProxy).Address);
+        User.chip = 7;
+        Sync(ServerManager.instance.ServerToLocal());
+        Assert.Equal(7, User.chip);
+        Assert.False(ServerManager.isLock);
+        Assert.Contains(title, log.ToString());
+        Assert.Equal(1, DialogManager.instance.transform.childCount);
+
+        Harness.Offline();
+        Assert.True(ServerManager.instance.Download(Server.AMS_DOWNLOAD, "missing.txt", "txt", 5f));
+        Host.Frame();
+        Assert.Equal(2, DialogManager.instance.transform.childCount);
+        Assert.Equal("Dialog", DialogManager.instance.transform.GetChild(1).name);
+    }
+
+    [Fact]
+    public void PauseSchedulesAlertsAndResumeSettlesAttacksWeaponsFirst()
+    {
+        Home();
+        App.itemNum[App.WEAPON_INDEX] = 2; App.prod = 1000m;
+        UserDataManager.AppToUser();
+        Host.Pause();
+        Assert.Contains("[notification] 1 in 60s, every 60s", log.ToString());
+        Assert.Contains("[notification] 2 in 60s", log.ToString());
+        Assert.Contains("[notification] 2 in 120s", log.ToString());
+        Assert.Contains("[notification] 3 in 180s, every 60s", log.ToString());
+
+        App.resumeTimer = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 185;
+        Host.Resume();
+        Assert.True(Host.RunUntil(() => App.itemNum[App.WEAPON_INDEX] == 0, 10));
+        Assert.Equal(new[] { "-300", "0", "0", null }, new[] { App.enemyLog[0, 2], App.enemyLog[1, 2], App.enemyLog[2, 2], App.enemyLog[3, 2] });
+        Assert.Equal("被害なし", App.enemyLog[1, 1]);
+        Assert.Equal(700m, App.prod);
+    }
+
+    [Fact]
+    public void NothingIsScheduledBeforeTheFirstSaveNorSettledWithinAnInterval()
+    {
+        Home();
+        App.itemNum[App.WEAPON_INDEX] = 1;
+        UserDataManager.AppToUser();
+        App.resumeTimer = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10;
+        Host.Resume();
+        Host.Frames(3);
+        Assert.Equal(1, App.itemNum[App.WEAPON_INDEX]);
+        Assert.Null(App.enemyLog[0, 0]);
+
+        User.DeleteData("resumeTimer");
+        Host.Pause();
+        Assert.DoesNotContain("[notification]", log.ToString());
+    }
+}
