@@ -42,6 +42,7 @@ public static class Scene
         root.SetActive(false);
         GameObject cam = Obj(root, "MainCamera", typeof(Camera), typeof(CameraUtility));
         cam.tag = "MainCamera";
+        cam.transform.localPosition = new Vector3(5520f, -8300f, -15f);
         Obj(root, "ScreenShotCamera", typeof(Camera), typeof(ScreenShotCamera));
 
         // ServerManager comes before Systems and GameContents: its Awake hides them until the settings are in.
@@ -128,7 +129,8 @@ public static class Scene
         Obj(footer, "CaptureTweet", typeof(Image), typeof(Button), typeof(CaptureTweet));
         Set(Obj(Obj(footer, "bt_home", typeof(Image), typeof(Button)), "LangText", typeof(Text), typeof(LangText)).GetComponent<LangText>(), "GetLangKey", "footer_home");
         Obj(ui, "Console", typeof(Text), typeof(Console));
-        var mini = Obj(ui, "MiniMonoBehaviour", typeof(Text), typeof(MiniMonoBehaviour)).GetComponent<MiniMonoBehaviour>();
+        // Its Start runs App.Init, which zeroes the local chips: it starts with the scene, before the first chip sync.
+        var mini = Obj(root, "MiniMonoBehaviour", typeof(Text), typeof(MiniMonoBehaviour)).GetComponent<MiniMonoBehaviour>();
         mini.startProgram = "0,VAR,mini_clicks,0\n1,UI_TEXT,mini\n2,EXIT";
         mini.updateProgram = "0,EXIT";
         mini.clickUpdateProgram = "0,CALC,mini_clicks,mini_clicks,+,1\n1,LOG,mini_clicks\n2,EXIT";
