@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
+using VelriNex;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,6 +13,9 @@ using Xunit;
 public static class Harness
 {
     static int port;
+
+    /// <summary>What the game printed since the last Boot.</summary>
+    public static StringWriter log;
 
     public static string Fresh()
     {
@@ -40,4 +45,31 @@ public static class Harness
         }
         WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
     }
+
+    /// <summary>A fresh start of the whole scene (a folder may be made first), the server up or not, the printed lines kept.</summary>
+    public static string Boot(bool online = true, string folder = null)
+    {
+        string dir = Fresh();
+        if (folder != null) Directory.CreateDirectory(Path.Combine(dir, folder));
+        if (online) Online();
+        log = new StringWriter();
+        System.Console.SetOut(log);
+        App.isInit = false; App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
+        App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isMesBoxClick = false; App.isInputWait = false;
+        App.resumeTimer = 0; App.oldResumeTimer = 0; App.enemyLog = new string[4, 4]; App.username = "";
+        App.item = null; App.serifs = null; App.isEnemyExist = false;
+        App.boostTimer = 0; App.socialSpreadTimer = 0; App.timerEnemyDwell = 0; App.enemyDamageSum = 0;
+        App.isExpBoost = false; App.postboostMode = 0; App.isPostBoost = false; App.stockTapPoints = 0;
+        Scene.Build();
+        return dir;
+    }
+
+    /// <summary>Runs one of the game's coroutines on ServerManager to its end.</summary>
+    public static void Sync(IEnumerator routine)
+    {
+        bool done = false;
+        ServerManager.instance.StartCoroutine(Then(routine, () => done = true));
+        Assert.True(Host.RunUntil(() => done, 300));
+    }
+    static IEnumerator Then(IEnumerator routine, Action after) { yield return routine; after(); }
 }

@@ -9,20 +9,10 @@ using Xunit;
 
 public class SceneJobTests
 {
-    static StringWriter log;
-
     /// <summary>Boots online on a fresh data folder, ends the first run's story 1 and finishes the tutorial.</summary>
     static string Home()
     {
-        string dir = Harness.Fresh();
-        Harness.Online();
-        log = new StringWriter();
-        System.Console.SetOut(log);
-        App.isInit = false; App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
-        App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isEnemyExist = false; App.enemyLog = new string[4, 4];
-        App.boostTimer = 0; App.socialSpreadTimer = 0; App.timerEnemyDwell = 0; App.enemyDamageSum = 0;
-        App.isExpBoost = false; App.postboostMode = 0; App.isPostBoost = false; App.stockTapPoints = 0;
-        Scene.Build();
+        string dir = Harness.Boot();
         Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene" && App.isStoryModeAnim, 600));
         StoryController.instance.StoryEnd();
         foreach (string k in new[] { "tutorial_complete", "enable_sns_boost", "enable_enemy_touch", "enable_shop_boost", "enable_exp_touch" })
@@ -31,15 +21,7 @@ public class SceneJobTests
         return dir;
     }
 
-    static void Sync(IEnumerator routine)
-    {
-        bool done = false;
-        ServerManager.instance.StartCoroutine(Then(routine, () => done = true));
-        Assert.True(Host.RunUntil(() => done, 300));
-    }
-    static IEnumerator Then(IEnumerator routine, Action after) { yield return routine; after(); }
-
-    static void Chips(int n) { User.chip = n; Sync(ServerManager.instance.LocalToServer()); }
+    static void Chips(int n) { User.chip = n; Harness.Sync(ServerManager.instance.LocalToServer()); }
     static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
     static string Text(string name) { return Get<Text>(name).text; }
 
@@ -115,7 +97,7 @@ public class SceneJobTests
         Assert.True(pop == null);
         Assert.False(Get<Button>("bt_boost").interactable);
         User.chip = 0;
-        Sync(ServerManager.instance.ServerToLocal());
+        Harness.Sync(ServerManager.instance.ServerToLocal());
         Assert.Equal(4, User.chip);
     }
 
@@ -163,8 +145,8 @@ public class SceneJobTests
         Assert.Equal(App.GetLang("share_popup_text"), Text("SharePopup/Text"));
 
         Host.Click("bt_tweet");
-        Assert.Contains("[android] Intent.setPackage com.twitter.android", log.ToString());
-        Assert.Contains("[android] Activity.startActivity", log.ToString());
+        Assert.Contains("[android] Intent.setPackage com.twitter.android", Harness.log.ToString());
+        Assert.Contains("[android] Activity.startActivity", Harness.log.ToString());
         Assert.True(Host.RunUntil(() => GameObject.Find("Dialog") != null, 100));
         Assert.Equal(1, PlayerPrefs.GetInt("nowCallCnt"));
         Assert.Equal("SNSブースト開始!", Text("Dialog/Message"));
@@ -183,14 +165,14 @@ public class SceneJobTests
         Chips(0);
         App.postboostMode = 1;
         SNSManager.instance.Share("text", "url");
-        Assert.Contains("[android] Activity.startActivity", log.ToString());
+        Assert.Contains("[android] Activity.startActivity", Harness.log.ToString());
         Assert.True(Host.RunUntil(() => GameObject.Find("Dialog") != null, 100));
         Assert.Equal(10, User.chip);
         Assert.Equal(string.Format(App.GetLang("get_prod_mes"), 10), Text("Dialog/Message"));
         Host.Click("Dialog/Button");
         Host.Frames(30);
         User.chip = 0;
-        Sync(ServerManager.instance.ServerToLocal());
+        Harness.Sync(ServerManager.instance.ServerToLocal());
         Assert.Equal(10, User.chip);
 
         PlayerPrefs.SetInt("nowCallCnt", int.Parse(Server.GetBind("limitShare_limit")));
@@ -284,8 +266,8 @@ public class SceneJobTests
             Host.Frame();
             Host.Send("StageClearWindow", "AnimEnd");
         }
-        Assert.Contains("[careward] NotifyPid pid_stage2 cpi_stage2", log.ToString());
-        Assert.Contains("[tapjoy] NotifyPid cpe_stage3", log.ToString());
+        Assert.Contains("[careward] NotifyPid pid_stage2 cpi_stage2", Harness.log.ToString());
+        Assert.Contains("[tapjoy] NotifyPid cpe_stage3", Harness.log.ToString());
         Assert.Equal(1, App.stage);
         Assert.Equal(1, PlayerPrefs.GetInt("stage"));
         Assert.Equal(10, App.selectStoryID);
@@ -324,14 +306,14 @@ public class SceneJobTests
     [Fact]
     public void BannerStartsAndRaisesReceiveSuccessThroughTheJavaProxy()
     {
-        log = new StringWriter();
-        System.Console.SetOut(log);
+        Harness.log = new StringWriter();
+        System.Console.SetOut(Harness.log);
         var banner = new IgawDisplayAd.Banner.Banner("spot1", IgawDisplayAd.Banner.Banner.GRAVITY_BOTTOM);
-        Assert.Contains("[android] IgawDisplayAdUnityBanner.create spot1 1", log.ToString());
+        Assert.Contains("[android] IgawDisplayAdUnityBanner.create spot1 1", Harness.log.ToString());
         int received = 0;
         banner.OnBannerAdReceiveSuccess += (s, e) => received++;
         banner.startBannerAd();
-        Assert.Contains("[android] IgawDisplayAdUnityBanner.startBannerAd spot1", log.ToString());
+        Assert.Contains("[android] IgawDisplayAdUnityBanner.startBannerAd spot1", Harness.log.ToString());
         Assert.Equal(1, received);
     }
 

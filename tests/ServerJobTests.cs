@@ -9,40 +9,14 @@ using Xunit;
 /// <summary>The jobs that rest on the server: boot, event-CG download, tables, stories, chips and background settling.</summary>
 public class ServerJobTests
 {
-    static StringWriter log;
-
-    /// <summary>A fresh start of the whole scene, the server up (or not), the printed lines kept.</summary>
-    static string Boot(bool online = true, string folder = null)
-    {
-        string dir = Harness.Fresh();
-        if (folder != null) Directory.CreateDirectory(Path.Combine(dir, folder));
-        if (online) Harness.Online();
-        log = new StringWriter();
-        System.Console.SetOut(log);
-        App.isInit = false; App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
-        App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isMesBoxClick = false; App.isInputWait = false;
-        App.resumeTimer = 0; App.oldResumeTimer = 0; App.enemyLog = new string[4, 4]; App.username = "";
-        App.item = null; App.serifs = null;
-        Scene.Build();
-        return dir;
-    }
-
     /// <summary>Boots a first run and waits until story 1 plays and the game's objects have started.</summary>
     static string Home()
     {
-        string dir = Boot();
+        string dir = Harness.Boot();
         Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene", 600));
         Host.Frames(2);
         return dir;
     }
-
-    static void Sync(IEnumerator routine)
-    {
-        bool done = false;
-        ServerManager.instance.StartCoroutine(Then(routine, () => done = true));
-        Assert.True(Host.RunUntil(() => done, 300));
-    }
-    static IEnumerator Then(IEnumerator routine, Action after) { yield return routine; after(); }
 
     static int Rows() { return GameObject.Find("StoryContents").transform.childCount; }
 
@@ -59,7 +33,7 @@ public class ServerJobTests
     [Fact]
     public void BootBindsSettingsShowsTheGameAndFadesTheTitle()
     {
-        string dir = Boot();
+        string dir = Harness.Boot();
         Assert.False(ServerManager.instance.Systems.activeSelf);
         Assert.True(Host.RunUntil(() => App.isInit, 100));
         Assert.Equal("1", Server.GetBind("admode"));
@@ -74,22 +48,22 @@ public class ServerJobTests
     [Fact]
     public void LoadingSceneFetchesTheSplitEventCgJoinsAndUnzipsIt()
     {
-        string dir = Boot();
+        string dir = Harness.Boot();
         Assert.True(Host.RunUntil(() => App.isLoadingAnim, 100));
         Assert.True(Host.RunUntil(() => !App.isLoadingAnim, 300));
         Assert.True(File.Exists(Path.Combine(dir, "eventcg_0/eventCG_0_1.png")));
         Assert.Empty(Directory.GetFiles(Path.Combine(dir, "zip"), "*.downloadfile"));
-        Assert.Contains("eventcg_0_3.downloadfile 200", log.ToString());
-        Assert.Contains("eventcg_0_1.downloadfile 200", log.ToString());
+        Assert.Contains("eventcg_0_3.downloadfile 200", Harness.log.ToString());
+        Assert.Contains("eventcg_0_1.downloadfile 200", Harness.log.ToString());
     }
 
     [Fact]
     public void AnEventCgAlreadyUnpackedIsNotFetchedAgain()
     {
-        Boot(true, "eventcg_0");
+        Harness.Boot(true, "eventcg_0");
         Assert.True(Host.RunUntil(() => App.isLoadingAnim, 100));
         Assert.True(Host.RunUntil(() => !App.isLoadingAnim, 300));
-        Assert.DoesNotContain("downloadfile", log.ToString());
+        Assert.DoesNotContain("downloadfile", Harness.log.ToString());
     }
 
     [Fact]
@@ -98,7 +72,7 @@ public class ServerJobTests
         string dir = Home();
         foreach (string t in new[] { "tableItem", "tableProd", "tableGoal", "tableEnemy", "tableSimplePopup", "tableLevelDesign", "tableSubStory" })
         {
-            Assert.Contains("GET /spapp/zombiegirlAndroid/la_JP/" + t + ".txt 200", log.ToString());
+            Assert.Contains("GET /spapp/zombiegirlAndroid/la_JP/" + t + ".txt 200", Harness.log.ToString());
             Assert.True(File.Exists(Path.Combine(dir, "la_JP/" + t + ".txt")), t);
         }
         for (int i = 1; i <= 10; i++) Assert.True(File.Exists(Path.Combine(dir, "la_JP/serif/stage" + i + ".txt")));
@@ -109,7 +83,7 @@ public class ServerJobTests
     [Fact]
     public void WithoutTheServerSettingsAreEmptyAndTablesComeFromResources()
     {
-        string dir = Boot(false);
+        string dir = Harness.Boot(false);
         Assert.True(Host.RunUntil(() => App.serifs != null && App.serifs[9] != null, 300));
         Assert.True(App.isInit && ServerManager.instance.GameContents.activeSelf);
         Assert.Equal("", Server.GetBind("admode"));
@@ -166,15 +140,15 @@ public class ServerJobTests
     {
         Home();
         User.chip = 30;
-        Sync(ServerManager.instance.LocalToServer());
+        Harness.Sync(ServerManager.instance.LocalToServer());
         User.chip = 0;
-        Sync(ServerManager.instance.ServerToLocal());
+        Harness.Sync(ServerManager.instance.ServerToLocal());
         Assert.Equal(30, User.chip);
         bool? paid = null;
-        Sync(ServerManager.instance.SubChip(b => paid = b, 10));
+        Harness.Sync(ServerManager.instance.SubChip(b => paid = b, 10));
         Assert.True(paid);
         User.chip = 0;
-        Sync(ServerManager.instance.ServerToLocal());
+        Harness.Sync(ServerManager.instance.ServerToLocal());
         Assert.Equal(20, User.chip);
     }
 
@@ -183,19 +157,19 @@ public class ServerJobTests
     {
         Home();
         User.chip = 5;
-        Sync(ServerManager.instance.LocalToServer());
+        Harness.Sync(ServerManager.instance.LocalToServer());
         bool? paid = null;
-        Sync(ServerManager.instance.SubChip(b => paid = b, 10));
+        Harness.Sync(ServerManager.instance.SubChip(b => paid = b, 10));
         Assert.False(paid);
         Assert.Equal(5, User.chip);
 
         string title = "[dialog] " + App.Rep(App.GetLang("server_error_title"));
         WebRequest.DefaultWebProxy = new TimeOnlyProxy(((WebProxy)WebRequest.DefaultWebProxy).Address);
         User.chip = 7;
-        Sync(ServerManager.instance.ServerToLocal());
+        Harness.Sync(ServerManager.instance.ServerToLocal());
         Assert.Equal(7, User.chip);
         Assert.False(ServerManager.isLock);
-        Assert.Contains(title, log.ToString());
+        Assert.Contains(title, Harness.log.ToString());
         Assert.Equal(1, DialogManager.instance.transform.childCount);
 
         Harness.Offline();
@@ -212,10 +186,10 @@ public class ServerJobTests
         App.itemNum[App.WEAPON_INDEX] = 2; App.prod = 1000m;
         UserDataManager.AppToUser();
         Host.Pause();
-        Assert.Contains("[notification] 1 in 60s, every 60s", log.ToString());
-        Assert.Contains("[notification] 2 in 60s", log.ToString());
-        Assert.Contains("[notification] 2 in 120s", log.ToString());
-        Assert.Contains("[notification] 3 in 180s, every 60s", log.ToString());
+        Assert.Contains("[notification] 1 in 60s, every 60s", Harness.log.ToString());
+        Assert.Contains("[notification] 2 in 60s", Harness.log.ToString());
+        Assert.Contains("[notification] 2 in 120s", Harness.log.ToString());
+        Assert.Contains("[notification] 3 in 180s, every 60s", Harness.log.ToString());
 
         App.resumeTimer = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 185;
         Host.Resume();
@@ -239,6 +213,6 @@ public class ServerJobTests
 
         User.DeleteData("resumeTimer");
         Host.Pause();
-        Assert.DoesNotContain("[notification]", log.ToString());
+        Assert.DoesNotContain("[notification]", Harness.log.ToString());
     }
 }
