@@ -97,7 +97,7 @@ public class DataJobTests : IDisposable
         });
         Assert.Equal(1, App.selectStoryID); // story 1 was asked for (offline it ends at once)
 
-        User.SetData("T1S", "1"); User.SetData("T18G", "1"); User.SetData("enable_sns_boost", "1");
+        User.SetData("T1S", "1"); User.SetData("T18G", "1"); User.SetData("enable_sns_boost", "1"); User.SetData("tutorial_complete", "1");
         User.SetData("prod", "50"); User.SetData("ruikeiProd", "77");
         User.Save();
         Start(() =>
@@ -199,6 +199,17 @@ public class DataJobTests : IDisposable
         Host.Frame();
         Assert.True(icon("RowDailyWork", "Image2").interactable);
         Assert.True(icon("RowStory", "Image4").interactable && icon("RowSubStory", "Image4").interactable);
+
+        // A row click lets the next one through once no popup is open.
+        UnityEngine.Object.Destroy(App.nowPopupObj);
+        Host.Frame();
+        for (int i = 0; i < 2; i++)
+        {
+            Host.Click("RowSubStory/Image4");
+            Assert.NotNull(GameObject.Find("SubStoryMemoirsPopup"));
+            Host.Send("SubStoryMemoirsPopup", "OnClose");
+            Host.Frame();
+        }
     }
 
     [Fact]

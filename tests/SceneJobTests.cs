@@ -162,25 +162,25 @@ public class SceneJobTests
     {
         Home();
         PlayerPrefs.DeleteAll();
-        Chips(0);
+        Chips(5);
+        User.chip = 0;
         App.postboostMode = 1;
         SNSManager.instance.Share("text", "url");
         Assert.Contains("[android] Activity.startActivity", Harness.log.ToString());
         Assert.True(Host.RunUntil(() => GameObject.Find("Dialog") != null, 100));
-        Assert.Equal(10, User.chip);
         Assert.Equal(string.Format(App.GetLang("get_prod_mes"), 10), Text("Dialog/Message"));
         Host.Click("Dialog/Button");
         Host.Frames(30);
         User.chip = 0;
         Harness.Sync(ServerManager.instance.ServerToLocal());
-        Assert.Equal(10, User.chip);
+        Assert.Equal(15, User.chip);
 
         PlayerPrefs.SetInt("nowCallCnt", int.Parse(Server.GetBind("limitShare_limit")));
         SNSManager.instance.Share("text", "url");
         Assert.True(Host.RunUntil(() => GameObject.Find("Dialog") != null, 100));
         Assert.StartsWith(Server.GetBind("limitShare_limit_mes_jp").Substring(0, 10), Text("Dialog/Message"));
         Host.Frames(90);
-        Assert.Equal(10, User.chip);
+        Assert.Equal(15, User.chip);
     }
 
     // J12

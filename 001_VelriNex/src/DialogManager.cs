@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using VelriNex;
@@ -55,13 +56,19 @@ public class DialogManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds chip to the user's chips, sends them to the server and shows title.
+    /// Adds chip to the user's chips as the server holds them, sends them back and shows title.
     /// </summary>
     public void AddChip(int chip, string title)
     {
-        User.chip += chip;
-        StartCoroutine(ServerManager.instance.LocalToServer());
+        StartCoroutine(AddChipToServer(chip));
         ShowSubmitDialog(title, b => {});
+    }
+
+    IEnumerator AddChipToServer(int chip)
+    {
+        yield return StartCoroutine(ServerManager.instance.ServerToLocal());
+        User.chip += chip;
+        yield return StartCoroutine(ServerManager.instance.LocalToServer());
     }
 
     void AddText(Transform parent, string name, string text, Vector3 pos)

@@ -416,7 +416,7 @@ public class GameRoot : MonoBehaviour {
 
 			UserDataManager.UserToApp();
 			// A missing "stage" pref or the tutorial stage restarts the tutorial. Production,
-			// gauges and timers are reset, and the unlock and enable flags are removed.
+			// gauges and timers are reset, and the unlock, enable and completion flags are removed.
 			if(!PlayerPrefs.HasKey("stage") || PlayerPrefs.GetInt("stage") == (int)VelriNex.STAGE.TUTORIAL){
 
 				VelriNex.App.prod = 0m;
@@ -433,6 +433,7 @@ public class GameRoot : MonoBehaviour {
 				VelriNex.User.DeleteData("enable_enemy_touch");
 				VelriNex.User.DeleteData("enable_shop_boost");
 				VelriNex.User.DeleteData("enable_exp_touch");
+				VelriNex.User.DeleteData("tutorial_complete");
 			}else{
 				//チュートリアルだったか。
 				VelriNex.User.SetData<int>("tutorial_complete",1);

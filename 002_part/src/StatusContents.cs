@@ -63,6 +63,7 @@ public class StatusContents : MonoBehaviour
 	void Update()
 	{
 		if (App.isFinish) return;
+		if (App.nowPopupObj == null) App.isEventClickTrigger = false;
 
 		for (int i = 0; i < STAGE_MAX - 1; i++) {
 			if (dailywork[i] == App.dailywork[i]) continue;
@@ -90,8 +91,8 @@ public class StatusContents : MonoBehaviour
 		if (btn.onClick.GetPersistentEventCount() == 0) {
 			btn.onClick.AddListener(() => {
 				if (!User.IsUserData("tutorial_complete")) return;
-				// App.isEventClickTrigger lets only one event click through until it is reset
-				// elsewhere.
+				// App.isEventClickTrigger lets only one event click through until no popup is
+				// open (Update resets it).
 				if (!App.isEventClickTrigger) {
 					App.isEventClickTrigger = true;
 					ButtonDailyWorkThum(i);

@@ -197,6 +197,17 @@ namespace UnityEngine
             WWW.WaitAll();
             Time.frameCount++;
             Time.time += Time.deltaTime;
+            Starts();
+            foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Message(b, "Update");
+            RunCoroutines(false);
+            foreach (Camera cam in Components().OfType<Camera>().Where(c => c.gameObject.activeInHierarchy).ToList())
+                foreach (MonoBehaviour b in cam.gameObject.components.OfType<MonoBehaviour>().ToList()) Message(b, "OnPostRender");
+            RunCoroutines(true);
+            foreach (var timer in timers.Where(x => x.Key <= Time.time + 1e-4f).ToList()) { timers.Remove(timer); timer.Value(); }
+        }
+        /// <summary>Start for each live behaviour not yet started: before the frame's Update, and before input.</summary>
+        static void Starts()
+        {
             foreach (MonoBehaviour b in Behaviours())
                 if (!b.started && Live(b))
                 {
@@ -205,12 +216,6 @@ namespace UnityEngine
                     if (m != null && m.ReturnType == typeof(IEnumerator)) b.StartCoroutine((IEnumerator)m.Invoke(b, null));
                     else if (m != null) Call(b, m, null);
                 }
-            foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Message(b, "Update");
-            RunCoroutines(false);
-            foreach (Camera cam in Components().OfType<Camera>().Where(c => c.gameObject.activeInHierarchy).ToList())
-                foreach (MonoBehaviour b in cam.gameObject.components.OfType<MonoBehaviour>().ToList()) Message(b, "OnPostRender");
-            RunCoroutines(true);
-            foreach (var timer in timers.Where(x => x.Key <= Time.time + 1e-4f).ToList()) { timers.Remove(timer); timer.Value(); }
         }
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -223,6 +228,7 @@ namespace UnityEngine
 
         static GameObject Target(string name)
         {
+            Starts();
             GameObject g = GameObject.Find(name);
             if (g == null) Debug.Log("[host] no active object " + name);
             return g;
