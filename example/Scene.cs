@@ -31,13 +31,7 @@ public static class Scene
     /// <summary>Builds the scene under one root, activates it (Awake in hierarchy order) and returns the root.</summary>
     public static GameObject Build()
     {
-        // Awake keeps the first instance and destroys later copies, so a rebuilt scene starts clean.
-        ServerManager.instance = null; CameraUtility.instance = null; ScreenShotCamera.instance = null;
-        SoundManager.instance = null; SNSManager.instance = null; UserDataManager.instance = null;
-        BackGroundManager.instance = null; CaptureScreenShotManager.instance = null; DialogManager.instance = null;
-        InputManager.instance = null; LoadingScene.instance = null; DamageDisp.instance = null; StoryController.instance = null;
-        ServerManager.isLock = false;
-
+        ClearSingletons();
         var root = new GameObject("Scene");
         root.SetActive(false);
         GameObject cam = Obj(root, "MainCamera", typeof(Camera), typeof(CameraUtility));
@@ -140,5 +134,15 @@ public static class Scene
 
         root.SetActive(true);
         return root;
+    }
+
+    /// <summary>Awake keeps the first instance and destroys later copies, so a rebuilt scene starts clean.</summary>
+    public static void ClearSingletons()
+    {
+        ServerManager.instance = null; CameraUtility.instance = null; ScreenShotCamera.instance = null;
+        SoundManager.instance = null; SNSManager.instance = null; UserDataManager.instance = null;
+        BackGroundManager.instance = null; CaptureScreenShotManager.instance = null; DialogManager.instance = null;
+        InputManager.instance = null; LoadingScene.instance = null; DamageDisp.instance = null; StoryController.instance = null;
+        ServerManager.isLock = false;
     }
 }

@@ -9,10 +9,7 @@ public class DataJobTests : IDisposable
 {
     public void Dispose()
     {
-        ServerManager.instance = null; CameraUtility.instance = null; ScreenShotCamera.instance = null;
-        SoundManager.instance = null; SNSManager.instance = null; UserDataManager.instance = null;
-        BackGroundManager.instance = null; CaptureScreenShotManager.instance = null; DialogManager.instance = null;
-        InputManager.instance = null; LoadingScene.instance = null; DamageDisp.instance = null; StoryController.instance = null;
+        Scene.ClearSingletons();
         App.isLoadingAnim = false;
         Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
     }

@@ -71,5 +71,12 @@ public static class Harness
         ServerManager.instance.StartCoroutine(Then(routine, () => done = true));
         Assert.True(Host.RunUntil(() => done, 300));
     }
+    /// <summary>The chips the server holds for this device, read through the game's ServerToLocal.</summary>
+    public static int ServerChips()
+    {
+        User.chip = 0;
+        Sync(ServerManager.instance.ServerToLocal());
+        return User.chip;
+    }
     static IEnumerator Then(IEnumerator routine, Action after) { yield return routine; after(); }
 }

@@ -96,9 +96,7 @@ public class SceneJobTests
         Host.Frame();
         Assert.True(pop == null);
         Assert.False(Get<Button>("bt_boost").interactable);
-        User.chip = 0;
-        Harness.Sync(ServerManager.instance.ServerToLocal());
-        Assert.Equal(4, User.chip);
+        Assert.Equal(4, Harness.ServerChips());
     }
 
     [Fact]
@@ -171,9 +169,7 @@ public class SceneJobTests
         Assert.Equal(string.Format(App.GetLang("get_prod_mes"), 10), Text("Dialog/Message"));
         Host.Click("Dialog/Button");
         Host.Frames(30);
-        User.chip = 0;
-        Harness.Sync(ServerManager.instance.ServerToLocal());
-        Assert.Equal(15, User.chip);
+        Assert.Equal(15, Harness.ServerChips());
 
         PlayerPrefs.SetInt("nowCallCnt", int.Parse(Server.GetBind("limitShare_limit")));
         SNSManager.instance.Share("text", "url");

@@ -141,15 +141,11 @@ public class ServerJobTests
         Home();
         User.chip = 30;
         Harness.Sync(ServerManager.instance.LocalToServer());
-        User.chip = 0;
-        Harness.Sync(ServerManager.instance.ServerToLocal());
-        Assert.Equal(30, User.chip);
+        Assert.Equal(30, Harness.ServerChips());
         bool? paid = null;
         Harness.Sync(ServerManager.instance.SubChip(b => paid = b, 10));
         Assert.True(paid);
-        User.chip = 0;
-        Harness.Sync(ServerManager.instance.ServerToLocal());
-        Assert.Equal(20, User.chip);
+        Assert.Equal(20, Harness.ServerChips());
     }
 
     [Fact]

@@ -25,13 +25,7 @@ public class InputManager : MonoBehaviour
     /// </summary>
     public IEnumerator CostCheck(string[] item, decimal price, GrowCategory category, Action<bool> callback)
     {
-        yield return StartCoroutine(ServerManager.instance.SubChip(res => {
-            if (res)
-            {
-                App.itemNum[App.WEAPON_INDEX]++;
-            }
-            callback(res);
-        }, (int)price));
+        return Pay(price, () => App.itemNum[App.WEAPON_INDEX]++, callback);
     }
 
     /// <summary>
@@ -40,11 +34,19 @@ public class InputManager : MonoBehaviour
     /// </summary>
     public IEnumerator CostCheck(string[] item, decimal price, int category, Action<bool> callback)
     {
+        return Pay(price, () => {
+            float.TryParse(item[(int)ITEM_CSV.TIME], out App.boostTimer);
+            decimal.TryParse(item[(int)ITEM_CSV.SPEED], out App.prodBoostSpeed);
+        }, callback);
+    }
+
+    // Pays the price in chips through the server; paid runs only when the payment went through.
+    IEnumerator Pay(decimal price, Action paid, Action<bool> callback)
+    {
         yield return StartCoroutine(ServerManager.instance.SubChip(res => {
             if (res)
             {
-                float.TryParse(item[(int)ITEM_CSV.TIME], out App.boostTimer);
-                decimal.TryParse(item[(int)ITEM_CSV.SPEED], out App.prodBoostSpeed);
+                paid();
             }
             callback(res);
         }, (int)price));

@@ -81,7 +81,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
         public Bounds bounds { get; private set; }
 
@@ -89,7 +88,6 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                texture = texture,
                 textureRect = rect,
                 bounds = new Bounds { size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0) },
             };

@@ -98,7 +98,7 @@ namespace UnityEngine
         }
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            GameObject dst = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            GameObject dst = new GameObject(src.name) { tag = src.tag };
             if (!src.activeSelf) dst.SetActive(false);
             map[src] = dst;
             map[src.transform] = dst.transform;
@@ -140,11 +140,6 @@ namespace UnityEngine
             if (!co.done) coroutines.Add(co);
             return co;
         }
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines)
-                if (co.owner == owner && (routine == null || co.stack.Contains(routine))) co.done = true;
-        }
         static void Step(Coroutine co)
         {
             while (!co.done)
@@ -161,26 +156,25 @@ namespace UnityEngine
                     continue;
                 }
                 object cur = top.Current;
-                if (cur is IEnumerator && !(cur is CustomYieldInstruction)) { co.stack.Push((IEnumerator)cur); continue; }
+                if (cur is IEnumerator) { co.stack.Push((IEnumerator)cur); continue; }
                 WaitForSeconds w = cur as WaitForSeconds;
                 co.wait = w != null ? (object)(Time.time + w.seconds) : cur;
                 return;
             }
         }
-        static bool Ready(object wait, bool endOfFrame)
+        static bool Ready(object wait)
         {
             if (wait is float) return Time.time >= (float)wait - 1e-4f;
             if (wait is Coroutine) return ((Coroutine)wait).done;
             if (wait is CustomYieldInstruction) return !((CustomYieldInstruction)wait).keepWaiting;
-            if (wait is WaitForEndOfFrame) return endOfFrame;
             return true;
         }
-        static void RunCoroutines(bool endOfFrame)
+        static void RunCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (!co.owner || !co.owner.gameObject.activeInHierarchy) co.done = true;
-                if (!co.done && Ready(co.wait, endOfFrame) && (endOfFrame == co.wait is WaitForEndOfFrame)) Step(co);
+                if (!co.done && Ready(co.wait)) Step(co);
             }
             coroutines.RemoveAll(c => c.done);
         }
@@ -191,7 +185,7 @@ namespace UnityEngine
         }
         static bool Live(MonoBehaviour b) { return b && b.enabled && b.gameObject.activeInHierarchy; }
 
-        /// <summary>One frame: Start, Update, coroutines, rendering, end of frame.</summary>
+        /// <summary>One frame: Start, Update, coroutines, rendering, delayed calls and destroys.</summary>
         public static void Frame()
         {
             WWW.WaitAll();
@@ -199,10 +193,9 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Starts();
             foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Message(b, "Update");
-            RunCoroutines(false);
+            RunCoroutines();
             foreach (Camera cam in Components().OfType<Camera>().Where(c => c.gameObject.activeInHierarchy).ToList())
-                foreach (MonoBehaviour b in cam.gameObject.components.OfType<MonoBehaviour>().ToList()) Message(b, "OnPostRender");
-            RunCoroutines(true);
+                ToAll(cam.gameObject, "OnPostRender");
             foreach (var timer in timers.Where(x => x.Key <= Time.time + 1e-4f).ToList()) { timers.Remove(timer); timer.Value(); }
         }
         /// <summary>Start for each live behaviour not yet started: before the frame's Update, and before input.</summary>
@@ -256,7 +249,7 @@ namespace UnityEngine
         {
             GameObject g = Target(name);
             if (g == null) return false;
-            var data = new PointerEventData { clickCount = 1, pointerPress = g };
+            var data = new PointerEventData { clickCount = 1 };
             foreach (IPointerClickHandler h in g.components.OfType<IPointerClickHandler>().ToList())
                 if (!(h is MonoBehaviour) || Live((MonoBehaviour)h)) h.OnPointerClick(data);
             return true;
@@ -283,7 +276,7 @@ namespace UnityEngine
 
         static void Everyone(string method, params object[] args)
         {
-            foreach (MonoBehaviour b in Components().OfType<MonoBehaviour>().ToList()) if (Live(b)) Message(b, method, args);
+            foreach (GameObject g in AllObjects().ToList()) ToAll(g, method, args);
         }
         public static void Pause() { Everyone("OnApplicationPause", true); }
         public static void Resume() { Everyone("OnApplicationPause", false); }
@@ -303,11 +296,10 @@ namespace UnityEngine
             foreach (Component c in t.gameObject.components)
             {
                 if (c is Behaviour && !((Behaviour)c).enabled || c is Renderer && !((Renderer)c).enabled) continue;
-                Text text = c as Text; TextMesh mesh = c as TextMesh; Image img = c as Image; SpriteRenderer sr = c as SpriteRenderer;
-                if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
-                if (mesh != null && !string.IsNullOrEmpty(mesh.text)) sb.Append(" \"").Append(mesh.text.Replace("\n", "\\n")).Append('"');
-                if (img != null && img.sprite != null) sb.Append(" [").Append(img.sprite.name).Append(']');
-                if (sr != null && sr.sprite != null) sb.Append(" [").Append(sr.sprite.name).Append(']');
+                string text = c is Text ? ((Text)c).text : c is TextMesh ? ((TextMesh)c).text : null;
+                Sprite sprite = c is Image ? ((Image)c).sprite : c is SpriteRenderer ? ((SpriteRenderer)c).sprite : null;
+                if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+                if (sprite != null) sb.Append(" [").Append(sprite.name).Append(']');
                 if (c is Button && !((Button)c).interactable) sb.Append(" (disabled)");
             }
             sb.AppendLine();

@@ -22,7 +22,6 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object obj, float t = 0f) { if (obj) Host.Later(t, () => Host.DestroyNow(obj)); }
-        public static void DestroyImmediate(Object obj) { if (obj) Host.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { }
 
         public static Object FindObjectOfType(Type type)
@@ -37,14 +36,6 @@ namespace UnityEngine
             GameObject copy = Host.Clone(go);
             return original is GameObject ? (Object)copy : copy.GetComponent(original.GetType());
         }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Instantiate(original);
-            Transform t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return o;
-        }
     }
 
     public sealed class GameObject : Object
@@ -53,7 +44,6 @@ namespace UnityEngine
         internal bool isPrefab;
         bool active = true;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -155,14 +145,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.Start(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { Host.Stop(this, routine); }
-        public void StopAllCoroutines() { Host.Stop(this, null); }
         public void Invoke(string methodName, float time)
         {
             MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             Host.Later(time, () => { if (this) Host.Call(this, m, null); });
         }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -174,7 +161,6 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent { get { return parentT; } set { SetParent(value); } }
-        public Transform root { get { return parentT == null ? this : parentT.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
@@ -229,8 +215,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
-        public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
     }
 
     public class Coroutine
@@ -247,20 +231,13 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute(int lines = 3) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tip) { } }
 }

@@ -34,7 +34,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public int clickCount;
-        public GameObject pointerPress;
     }
 }
 
