@@ -39,6 +39,8 @@ public static class Scene
         cam.transform.localPosition = new Vector3(5520f, -8300f, -15f);
         Obj(root, "ScreenShotCamera", typeof(Camera), typeof(ScreenShotCamera));
 
+        // DialogManager stays awake from the start: the boot's server errors show their dialog.
+        Obj(root, "DialogManager", typeof(DialogManager));
         // ServerManager comes before Systems and GameContents: its Awake hides them until the settings are in.
         var server = Obj(root, "ServerManager", typeof(ServerManager)).GetComponent<ServerManager>();
         server.Splash = Obj(root, "Splash", typeof(SpriteRenderer), typeof(TitleScreen));
@@ -53,7 +55,6 @@ public static class Scene
         Obj(sys, "UserDataManager", typeof(UserDataManager));
         Obj(sys, "BackGroundManager", typeof(BackGroundManager));
         Obj(sys, "CaptureScreenShotManager", typeof(CaptureScreenShotManager));
-        Obj(sys, "DialogManager", typeof(DialogManager));
         Obj(sys, "InputManager", typeof(InputManager));
 
         // The loading area: LoadingScene reads its children four levels down by name.
@@ -123,12 +124,6 @@ public static class Scene
         Obj(footer, "CaptureTweet", typeof(Image), typeof(Button), typeof(CaptureTweet));
         Set(Obj(Obj(footer, "bt_home", typeof(Image), typeof(Button)), "LangText", typeof(Text), typeof(LangText)).GetComponent<LangText>(), "GetLangKey", "footer_home");
         Obj(ui, "Console", typeof(Text), typeof(Console));
-        // Its Start runs App.Init, which zeroes the local chips: it starts with the scene, before the first chip sync.
-        var mini = Obj(root, "MiniMonoBehaviour", typeof(Text), typeof(MiniMonoBehaviour)).GetComponent<MiniMonoBehaviour>();
-        mini.startProgram = "0,VAR,mini_clicks,0\n1,UI_TEXT,mini\n2,EXIT";
-        mini.updateProgram = "0,EXIT";
-        mini.clickUpdateProgram = "0,CALC,mini_clicks,mini_clicks,+,1\n1,LOG,mini_clicks\n2,EXIT";
-
         Obj(game, "StoryManager", typeof(StoryManager));
         Obj(game, "TutorialController", typeof(TutorialController));
 

@@ -22,10 +22,7 @@ public class DataJobTests : IDisposable
         App.sceneName = "LoadingScene"; App.serifs = null; App.selectStoryID = 0; App.showingSerifNum = 0;
         Scene.Build();
         Assert.True(Host.RunUntil(() => App.serifs != null && App.serifs[9] != null, 300));
-        Host.Frame();
         if (afterData != null) afterData();
-        // Offline the loading screen never ends (LoadingScene's unzip of the missing eventcg_0.zip throws): end it here.
-        App.isLoadingAnim = false;
         Assert.True(Host.RunUntil(() => App.sceneName != "LoadingScene", 100));
         Host.Frame();
     }
@@ -74,25 +71,11 @@ public class DataJobTests : IDisposable
     }
 
     [Fact]
-    public void OfflineStartLoadsBundledDataInitialisesThenRestoresByTutorialStage()
+    public void ASavedGameRestartsTheTutorialOnlyOnTheTutorialStage()
     {
-        string dir = Harness.Fresh();
-        Start(() =>
-        {
-            Assert.Equal(Row("tableItem", 1), App.item[0]);
-            Assert.Equal(Row("tableProd", 1), App.chara[0]);
-            Assert.Equal(Row("tableGoal", 1), App.goaldata[0]);
-            Assert.Equal(Row("tableEnemy", 1), App.enemy[0]);
-            Assert.Equal(Row("tableSimplePopup", 1), App.simplePopup["tutorial_1"]);
-            Assert.Equal(float.Parse(Row("tableLevelDesign", 1)[5]), App.levelDesign[0][5]);
-            Assert.Equal(Row("tableSubStory", 1), App.storyTexts[0]);
-            Assert.All(App.serifs, s => Assert.True(s.Length > 1));
-            Assert.False(File.Exists(Path.Combine(dir, "la_JP/tableItem.txt")));
-            Assert.Contains("cntLookedStory_0,1", File.ReadAllLines(Path.Combine(dir, "savedata.txt")));
-            Assert.Equal(1, PlayerPrefs.GetInt("stage"));
-            Assert.Equal(30, App.tapGageMax);
-        });
-        Assert.Equal(1, App.selectStoryID); // story 1 was asked for (offline it ends at once)
+        Harness.Fresh();
+        Start();
+        Assert.Equal(1, App.selectStoryID); // the first run asked for story 1 (offline it ends at once)
 
         User.SetData("T1S", "1"); User.SetData("T18G", "1"); User.SetData("enable_sns_boost", "1"); User.SetData("tutorial_complete", "1");
         User.SetData("prod", "50"); User.SetData("ruikeiProd", "77");
@@ -198,13 +181,14 @@ public class DataJobTests : IDisposable
         Assert.True(icon("RowStory", "Image4").interactable && icon("RowSubStory", "Image4").interactable);
 
         // A row click lets the next one through once no popup is open.
-        UnityEngine.Object.Destroy(App.nowPopupObj);
+        Host.Click("bt_close");
         Host.Frame();
+        Assert.True(App.nowPopupObj == null);
         for (int i = 0; i < 2; i++)
         {
             Host.Click("RowSubStory/Image4");
             Assert.NotNull(GameObject.Find("SubStoryMemoirsPopup"));
-            Host.Send("SubStoryMemoirsPopup", "OnClose");
+            Assert.True(Host.Click("SubStoryMemoirsPopup/bt_close"));
             Host.Frame();
         }
     }

@@ -24,8 +24,9 @@ public static class Harness
         Host.Reset();
         VelriNex.App.nowPopupObj = null;
         VelriNex.App.nowWindowObj = null;
+        App.isInit = false;
         Offline();
-        return dir;
+        return Application.persistentDataPath;
     }
 
     /// <summary>Every request of the game is refused, as with no network.</summary>
@@ -46,15 +47,16 @@ public static class Harness
         WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
     }
 
-    /// <summary>A fresh start of the whole scene (a folder may be made first), the server up or not, the printed lines kept.</summary>
-    public static string Boot(bool online = true, string folder = null)
+    /// <summary>A fresh start of the whole scene (a folder may be made first), the server up or not or behind a proxy, the printed lines kept.</summary>
+    public static string Boot(bool online = true, string folder = null, IWebProxy proxy = null)
     {
         string dir = Fresh();
         if (folder != null) Directory.CreateDirectory(Path.Combine(dir, folder));
         if (online) Online();
+        if (proxy != null) WebRequest.DefaultWebProxy = proxy;
         log = new StringWriter();
         System.Console.SetOut(log);
-        App.isInit = false; App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
+        App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
         App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isMesBoxClick = false; App.isInputWait = false;
         App.resumeTimer = 0; App.oldResumeTimer = 0; App.enemyLog = new string[4, 4]; App.username = "";
         App.item = null; App.serifs = null; App.isEnemyExist = false;

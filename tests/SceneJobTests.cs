@@ -242,7 +242,7 @@ public class SceneJobTests
         Assert.True(Get<Button>("bt_next").interactable);
         Assert.True(Get<Text>("bt_next/text").enabled);
 
-        win.GetComponent<PureAnim>().ButtonNextLoading();
+        Host.Click("bt_next");
         Assert.Equal("LoadingScene", App.sceneName);
         Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene", 300));
         Assert.True(File.Exists(Path.Combine(dir, "eventcg_1/eventCG_1_1.png")));

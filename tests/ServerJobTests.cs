@@ -89,6 +89,7 @@ public class ServerJobTests
         Assert.Equal("", Server.GetBind("admode"));
         Assert.Equal(5, App.item.Length);
         Assert.False(File.Exists(Path.Combine(dir, "la_JP/tableItem.txt")));
+        Assert.True(Host.RunUntil(() => App.sceneName == "HomeScene" && GameObject.Find("HomeScene") != null, 100));
     }
 
     [Fact]
@@ -140,7 +141,9 @@ public class ServerJobTests
     {
         Home();
         User.chip = 30;
-        Harness.Sync(ServerManager.instance.LocalToServer());
+        ServerManager.instance.StartCoroutine(ServerManager.instance.LocalToServer());
+        Util.CreateSimplePop("boost"); // its close button's mini script starts while the sync waits
+        Host.Frames(30);
         Assert.Equal(30, Harness.ServerChips());
         bool? paid = null;
         Harness.Sync(ServerManager.instance.SubChip(b => paid = b, 10));
@@ -149,7 +152,7 @@ public class ServerJobTests
     }
 
     [Fact]
-    public void SubChipRefusesWhenShortAndServerFailuresShowTheErrorDialog()
+    public void SubChipRefusesWhenShort()
     {
         Home();
         User.chip = 5;
@@ -158,21 +161,18 @@ public class ServerJobTests
         Harness.Sync(ServerManager.instance.SubChip(b => paid = b, 10));
         Assert.False(paid);
         Assert.Equal(5, User.chip);
+    }
 
-        string title = "[dialog] " + App.Rep(App.GetLang("server_error_title"));
-        WebRequest.DefaultWebProxy = new TimeOnlyProxy(((WebProxy)WebRequest.DefaultWebProxy).Address);
-        User.chip = 7;
-        Harness.Sync(ServerManager.instance.ServerToLocal());
-        Assert.Equal(7, User.chip);
+    [Fact]
+    public void ServerFailuresAtBootShowTheErrorDialogAndLeaveTheSyncUnlocked()
+    {
+        Harness.Online();
+        Harness.Boot(true, null, new TimeOnlyProxy(((WebProxy)WebRequest.DefaultWebProxy).Address));
+        Assert.True(Host.RunUntil(() => App.isInit, 100));
         Assert.False(ServerManager.isLock);
-        Assert.Contains(title, Harness.log.ToString());
-        Assert.Equal(1, DialogManager.instance.transform.childCount);
-
-        Harness.Offline();
-        Assert.True(ServerManager.instance.Download(Server.AMS_DOWNLOAD, "missing.txt", "txt", 5f));
-        Host.Frame();
-        Assert.Equal(2, DialogManager.instance.transform.childCount);
-        Assert.Equal("Dialog", DialogManager.instance.transform.GetChild(1).name);
+        Assert.Contains("[dialog] " + App.Rep(App.GetLang("server_error_title")), Harness.log.ToString());
+        Assert.Equal(2, DialogManager.instance.transform.childCount); // the chip sync's and the settings download's
+        Assert.Empty(Host.errors);
     }
 
     [Fact]

@@ -53,7 +53,7 @@ public class MiniMonoBehaviour : MonoBehaviour {
     }
 
 	void Start() {
-		App.Init();
+		if (!App.isInit) App.Init();
 		map = new Dictionary<string, Commando>();
 		op = new Dictionary<string, Operator>();
 		uitext = GetComponent<Text>();

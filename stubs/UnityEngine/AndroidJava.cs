@@ -60,8 +60,10 @@ namespace UnityEngine
             return this;
         }
 
+        // The plugin catches its own failure (a zip that is not there) and logs it, as Java code on the device would.
         static void Unzip(string zipPath, string location)
         {
+            if (!File.Exists(zipPath)) { Debug.Log("[android] zipper: no file " + zipPath); return; }
             using (ZipArchive zip = ZipFile.OpenRead(zipPath))
             {
                 foreach (ZipArchiveEntry entry in zip.Entries)

@@ -99,7 +99,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
         public override string ToString() { return text; }
     }
 

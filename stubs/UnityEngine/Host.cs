@@ -72,7 +72,7 @@ namespace UnityEngine
             GameObject g = obj as GameObject;
             obj.destroyed = true;
             if (obj is Component) ((Component)obj).gameObject.components.Remove((Component)obj);
-            if (g == null) return;
+            if (ReferenceEquals(g, null)) return;
             foreach (Transform t in Subtree(g.transform).ToList())
             {
                 t.gameObject.destroyed = true;
@@ -128,7 +128,13 @@ namespace UnityEngine
                 for (int i = 0; i < a.Length; i++) b.SetValue(Map(a.GetValue(i), map), i);
                 return b;
             }
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType());
+            var e = v as Events.UnityEventBase;
+            if (e != null)
+            {
+                var copy = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
+                foreach (var call in e.persistent) copy.persistent.Add(new KeyValuePair<GameObject, string>((GameObject)Map(call.Key, map), call.Value));
+                return copy;
+            }
             return v;
         }
 

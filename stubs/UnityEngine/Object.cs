@@ -117,10 +117,8 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public Transform transform { get { return gameObject.transform; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>()
         {
             foreach (Transform t in Host.Subtree(transform))
@@ -131,7 +129,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component

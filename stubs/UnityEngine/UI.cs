@@ -11,13 +11,16 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() { return 0; }
+        // Calls wired in a scene or prefab, as the inspector sets them: a method sent to an object.
+        internal readonly List<KeyValuePair<GameObject, string>> persistent = new List<KeyValuePair<GameObject, string>>();
+        public int GetPersistentEventCount() { return persistent.Count; }
+        protected void InvokePersistent() { foreach (var call in persistent.ToArray()) if (call.Key) call.Key.SendMessage(call.Value); }
     }
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+        public void Invoke() { InvokePersistent(); foreach (UnityAction a in calls.ToArray()) a(); }
     }
     public class UnityEvent<T0> : UnityEventBase
     {

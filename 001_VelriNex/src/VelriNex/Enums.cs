@@ -4,10 +4,7 @@ namespace VelriNex
     public enum CHARA_COLUMN
     {
         ID,
-        NUM,
-        LVMAX = 6,
-        NAME,
-        DESC
+        NUM
     }
 
     // Columns of an item row (App.item); TIME is the boost length in seconds, SPEED the boost speed.
@@ -62,7 +59,6 @@ namespace VelriNex
     {
         ID,
         STATUS,
-        VALUE,
-        STARTTIME
+        VALUE
     }
 }
