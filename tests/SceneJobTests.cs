@@ -181,6 +181,21 @@ public class SceneJobTests
 
     // J12
     [Fact]
+    public void AStatusRowClickLocksTheRowsUntilThePopupItOpenedHasClosed()
+    {
+        Home();
+        Host.Click("RowDailyWork/Image1");
+        Host.Frame(); // the face downloads, then the popup opens
+        Assert.Equal("SimplePopup", App.nowPopupObj.name);
+        Host.Click("RowStory/Image1");
+        Assert.NotEqual("StoryModeScene", App.sceneName);
+        Host.Click("bt_close");
+        Host.Frames(2);
+        Host.Click("RowStory/Image1");
+        Assert.Equal("StoryModeScene", App.sceneName);
+    }
+
+    [Fact]
     public void MemoryRowOpensThePopupWhoseButtonTogglesTheBackground()
     {
         Home();

@@ -180,6 +180,7 @@ public class ServerJobTests
     {
         Home();
         App.itemNum[App.WEAPON_INDEX] = 2; App.prod = 1000m;
+        App.RegistEnemy(0, "被害なし", "0", "01/01 00:00"); // logged before the pause
         UserDataManager.AppToUser();
         Host.Pause();
         Assert.Contains("[notification] 1 in 60s, every 60s", Harness.log.ToString());
@@ -190,8 +191,13 @@ public class ServerJobTests
         App.resumeTimer = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 185;
         Host.Resume();
         Assert.True(Host.RunUntil(() => App.itemNum[App.WEAPON_INDEX] == 0, 10));
-        Assert.Equal(new[] { "-300", "0", "0", null }, new[] { App.enemyLog[0, 2], App.enemyLog[1, 2], App.enemyLog[2, 2], App.enemyLog[3, 2] });
+        Assert.Equal(new[] { "-300", "0", "0", "0" }, new[] { App.enemyLog[0, 2], App.enemyLog[1, 2], App.enemyLog[2, 2], App.enemyLog[3, 2] });
         Assert.Equal("被害なし", App.enemyLog[1, 1]);
+        Assert.Equal("01/01 00:00", App.enemyLog[3, 3]);
+        // Each settled attack is logged at its own interval after the pause, the newest not later than now.
+        Func<int, DateTime> at = row => DateTime.ParseExact(App.enemyLog[row, 3], "MM/dd HH:mm", null);
+        Assert.Equal(new[] { 1d, 1d }, new[] { (at(0) - at(1)).TotalMinutes, (at(1) - at(2)).TotalMinutes });
+        Assert.True(at(0) <= DateTime.Now);
         Assert.Equal(700m, App.prod);
     }
 

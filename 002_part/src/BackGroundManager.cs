@@ -150,14 +150,13 @@ public class BackGroundManager : MonoBehaviour {
                 // Damage scales with accumulated production, so later attacks hit harder.
                 calcDamage = sumProd * enemyDamageDec;
                 sumProd += App.prod + calcDamage;
-                App.RegistEnemy (0,string.Empty,string.Empty + (int)calcDamage, nowTime.AddSeconds(-subTime + (loopCnt+1) * App.notificationInterval).ToString("MM/dd HH:mm"));
-                UserDataManager.UserToApp();
+                App.RegistEnemy (0,string.Empty,string.Empty + (int)calcDamage, nowTime.AddSeconds(-subTime + (i+1) * App.notificationInterval).ToString("MM/dd HH:mm"));
                 App.enemyDamageSum = calcDamage;
                 App.SubProd(calcDamage);
                 UserDataManager.AppToUser();
             }else{
                 sumProd += App.prod;
-                App.RegistEnemy (0,"被害なし","0", nowTime.AddSeconds(-subTime + (loopCnt+1) * App.notificationInterval).ToString("MM/dd HH:mm"));
+                App.RegistEnemy (0,"被害なし","0", nowTime.AddSeconds(-subTime + (i+1) * App.notificationInterval).ToString("MM/dd HH:mm"));
             }
             
             //クリアしてたら、もう計算する必要ないぜ

@@ -82,6 +82,8 @@ public class PureAnim : MonoBehaviour
         // Increment must follow the stage-indexed bookkeeping above, which still refers to the
         // finished stage.
         App.stage++;
+        // The rank (one tableGoal row per stage) rises with each cleared stage, up to the last row.
+        if (App.goalCnt < App.goaldata.Length - 1) App.goalCnt++;
         PlayerPrefs.SetInt("stage", App.stage);
         // Selected story is the new stage number, so story N follows finishing stage N.
         App.selectStoryID = App.stage;

@@ -25,6 +25,8 @@ public class StatusContents : MonoBehaviour
 	int STAGE_MAX = 10;
 
 	Text statusboard;
+	// The daily-work face is downloading: its popup is not open yet.
+	bool isFaceLoading;
 
 	// Use this for initialization
 	void Start()
@@ -63,7 +65,7 @@ public class StatusContents : MonoBehaviour
 	void Update()
 	{
 		if (App.isFinish) return;
-		if (App.nowPopupObj == null) App.isEventClickTrigger = false;
+		if (App.nowPopupObj == null && !isFaceLoading) App.isEventClickTrigger = false;
 
 		for (int i = 0; i < STAGE_MAX - 1; i++) {
 			if (dailywork[i] == App.dailywork[i]) continue;
@@ -91,8 +93,8 @@ public class StatusContents : MonoBehaviour
 		if (btn.onClick.GetPersistentEventCount() == 0) {
 			btn.onClick.AddListener(() => {
 				if (!User.IsUserData("tutorial_complete")) return;
-				// App.isEventClickTrigger lets only one event click through until no popup is
-				// open (Update resets it).
+				// App.isEventClickTrigger lets only one event click through until the popup it
+				// opened has closed (Update resets it).
 				if (!App.isEventClickTrigger) {
 					App.isEventClickTrigger = true;
 					ButtonDailyWorkThum(i);
@@ -178,8 +180,10 @@ public class StatusContents : MonoBehaviour
 	/// </summary>
 	IEnumerator EvoShare(int fileID, Action<int> callback)
 	{
+		isFaceLoading = true;
 		using (WWW www = new WWW(Server.APP_ROOT + "/screenshot/face/icon__Father" + (fileID) + ".png")) {
 			yield return www;
+			isFaceLoading = false;
 			if (www.error != null) {
 				yield break;
 			}

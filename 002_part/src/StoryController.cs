@@ -46,7 +46,7 @@ public class StoryController : MonoBehaviour
 	{
 
 		Singleton();
-		storycontents.GetComponent<Button>().onClick.AddListener(() => App.isMesBoxClick = true);
+		storycontents.GetComponent<Button>().onClick.AddListener(() => { if (App.isInputWait) App.isMesBoxClick = true; });
 
 	}
 

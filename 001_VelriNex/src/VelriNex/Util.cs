@@ -158,9 +158,9 @@ namespace VelriNex
             string s = App.simplePopup[key][1];
             
             // A path containing "Util_Download" names a downloaded file. The marker is stripped,
-            // and the rest is loaded from persistentDataPath through the sprite cache.
+            // and the rest is loaded again from persistentDataPath, replacing the cached sprite.
             if(s.IndexOf("Util_Download") >= 0){
-                image.sprite = Util.GetSprite(s.Replace("Util_Download",string.Empty),Util.center);
+                image.sprite = Util.GetSprite(s.Replace("Util_Download",string.Empty),Util.center,true);
             }else{
                 Debug.Log("simplepopup imagepath:"+s);
                 image.sprite = Resources.Load<Sprite>(s);
