@@ -127,8 +127,11 @@ public class ServerJobTests
     {
         Home();
         StoryController.instance.StoryEnd();
+        Assert.True(Host.Click("StoryContents")); // a stray click while nothing waits
         StoryController.instance.StoryInit(11);
         Assert.True(Host.RunUntil(() => App.isInputWait && Host.Screen().Contains("第11話"), 100));
+        Host.Frames(5);
+        Assert.DoesNotContain("第12話", Host.Screen());
         Host.Click("StoryContents");
         Assert.True(Host.RunUntil(() => Host.Screen().Contains("第12話"), 100));
         Assert.Equal(12, App.selectStoryID);
