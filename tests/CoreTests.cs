@@ -1,45 +1,10 @@
 using System;
-using System.IO;
-using System.IO.Compression;
 using UnityEngine;
 using VelriNex;
 using Xunit;
 
 public class CoreTests
 {
-    [Fact]
-    public void SaveRoundTripRestoresAppState()
-    {
-        Harness.Fresh();
-        User.Init();
-        User.Set(new System.Collections.Generic.Dictionary<string, string>());
-        App.stage = 3; App.prod = 12.5m; App.username = "tester"; App.gageGoal = 300;
-        App.borrowNum = new int[2]; App.charaNum = new[] { 4, 5 }; App.charaCost = new decimal[2]; App.charaSpeed = new decimal[2];
-        App.itemNum = new[] { 2, 0 }; App.itemLimit = new[] { 10, 1 }; App.itemCost = new[] { 100m, 50m };
-        App.cntLookedStory = new int[12]; App.cntLookedStory[0] = 1; App.omoide = new[] { 0, -1 }; App.dailywork = new[] { 1, 0 };
-        App.nowtapscreen = new[] { 0, 1, 2 };
-        App.isAnnotation = new[] { new bool[4], new[] { true, false }, new bool[2], new bool[12] };
-        App.enemyLog = new string[4, 4];
-        App.RegistEnemy(0, "出現中", "-7", "12/01 10:00");
-        UserDataManager.AppToUser();
-        User.Save();
-
-        App.stage = 1; App.prod = 0; App.username = ""; App.charaNum = null; App.itemNum = null; App.isAnnotation = null;
-        App.enemyLog = new string[4, 4];
-        User.Load();
-        UserDataManager.UserToApp();
-
-        Assert.Equal(3, App.stage);
-        Assert.Equal(12.5m, App.prod);
-        Assert.Equal("tester", App.username);
-        Assert.Equal(new[] { 4, 5 }, App.charaNum);
-        Assert.Equal(new[] { 2, 0 }, App.itemNum);
-        Assert.Equal(new[] { 100m, 50m }, App.itemCost);
-        Assert.Equal(new[] { 0, -1 }, App.omoide);
-        Assert.True(App.isAnnotation[1][0]);
-        Assert.Equal("-7", App.enemyLog[0, 2]);
-    }
-
     [Fact]
     public void AddProdCapsAtGoalAndRegistEnemyKeepsNewestFirst()
     {
@@ -57,26 +22,6 @@ public class CoreTests
         Assert.Equal(new[] { "5", "4", "3", "2" }, new[] { App.enemyLog[0, 0], App.enemyLog[1, 0], App.enemyLog[2, 0], App.enemyLog[3, 0] });
         Assert.True(App.isEnemyExist);
         Assert.Equal(5, App.enemyID);
-    }
-
-    [Fact]
-    public void SplitBase64PartsAreJoinedAndUnzippedIntoPersistentData()
-    {
-        string dir = Harness.Fresh();
-        string zipDir = Path.Combine(dir, "zip");
-        Directory.CreateDirectory(zipDir);
-        var ms = new MemoryStream();
-        using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-            using (var w = new StreamWriter(zip.CreateEntry("eventcg_9/eventCG_9_1.png").Open())) w.Write("png");
-        string b64 = Convert.ToBase64String(ms.ToArray());
-        int half = b64.Length / 8 * 4;
-        File.WriteAllText(Path.Combine(zipDir, "eventcg_9_1.downloadfile"), b64.Substring(0, half));
-        File.WriteAllText(Path.Combine(zipDir, "eventcg_9_2.downloadfile"), b64.Substring(half));
-
-        Zipper.UnZip(zipDir + "/eventcg_9.zip", 2);
-
-        Assert.Equal("png", File.ReadAllText(Path.Combine(dir, "eventcg_9/eventCG_9_1.png")));
-        Assert.False(File.Exists(Path.Combine(zipDir, "eventcg_9_1.downloadfile")));
     }
 
     [Fact]

@@ -17,10 +17,7 @@ public class DataJobTests : IDisposable
     /// <summary>Starts the game offline on the current data folder; afterData runs once the tables and save are in.</summary>
     static void Start(Action afterData = null)
     {
-        Host.Reset();
-        App.isInit = false; App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
-        App.sceneName = "LoadingScene"; App.serifs = null; App.selectStoryID = 0; App.showingSerifNum = 0;
-        Scene.Build();
+        Harness.Start();
         Assert.True(Host.RunUntil(() => App.serifs != null && App.serifs[9] != null, 300));
         if (afterData != null) afterData();
         Assert.True(Host.RunUntil(() => App.sceneName != "LoadingScene", 100));

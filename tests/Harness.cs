@@ -14,19 +14,22 @@ public static class Harness
 {
     static int port;
 
-    /// <summary>What the game printed since the last Boot.</summary>
+    /// <summary>What the game printed since the last start.</summary>
     public static StringWriter log;
 
     public static string Fresh()
     {
         string dir = Path.Combine(Path.GetTempPath(), "zg-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-        Host.Reset();
-        VelriNex.App.nowPopupObj = null;
-        VelriNex.App.nowWindowObj = null;
-        App.isInit = false;
+        Reset();
         Offline();
         return Application.persistentDataPath;
+    }
+
+    static void Reset()
+    {
+        Host.Reset();
+        App.nowPopupObj = null; App.nowWindowObj = null; App.isInit = false;
     }
 
     /// <summary>Every request of the game is refused, as with no network.</summary>
@@ -54,16 +57,23 @@ public static class Harness
         if (folder != null) Directory.CreateDirectory(Path.Combine(dir, folder));
         if (online) Online();
         if (proxy != null) WebRequest.DefaultWebProxy = proxy;
+        Start();
+        return dir;
+    }
+
+    /// <summary>A start of the whole scene on the current data folder, as after the app was closed, the printed lines kept.</summary>
+    public static void Start()
+    {
+        Reset();
         log = new StringWriter();
         System.Console.SetOut(log);
         App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
         App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isMesBoxClick = false; App.isInputWait = false;
         App.resumeTimer = 0; App.oldResumeTimer = 0; App.enemyLog = new string[4, 4]; App.username = "";
-        App.item = null; App.serifs = null; App.isEnemyExist = false;
+        App.item = null; App.serifs = null; App.isEnemyExist = false; App.showingSerifNum = 0;
         App.boostTimer = 0; App.socialSpreadTimer = 0; App.timerEnemyDwell = 0; App.enemyDamageSum = 0;
         App.isExpBoost = false; App.postboostMode = 0; App.isPostBoost = false; App.stockTapPoints = 0;
         Scene.Build();
-        return dir;
     }
 
     /// <summary>Runs one of the game's coroutines on ServerManager to its end.</summary>

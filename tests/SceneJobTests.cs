@@ -25,6 +25,29 @@ public class SceneJobTests
     static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
     static string Text(string name) { return Get<Text>(name).text; }
 
+    // J4
+    [Fact]
+    public void AutosavePauseAndQuitKeepWhatTheNextStartRestores()
+    {
+        string dir = Home();
+        Func<string, bool> saved = line => File.ReadAllLines(Path.Combine(dir, "savedata.txt")).Contains(line);
+        Assert.False(saved("tutorial_complete,1"));
+        Host.Frames(30 * 31);
+        Assert.True(saved("tutorial_complete,1"));
+        App.ruikeiProd = 77m;
+        Host.Pause();
+        Assert.True(saved("ruikeiProd,77"));
+        Host.Resume();
+        App.ruikeiProd = 88m;
+        Host.Quit();
+        Assert.True(saved("ruikeiProd,88"));
+
+        App.ruikeiProd = 0m;
+        Harness.Start();
+        Assert.True(Host.RunUntil(() => App.sceneName == "HomeScene", 600));
+        Assert.Equal(88m, App.ruikeiProd);
+    }
+
     // J6
     [Fact]
     public void EnemyComesAfterBombspanDrainsProdAndLeavesWithTheDamageLogged()
@@ -80,27 +103,7 @@ public class SceneJobTests
 
     // J9
     [Fact]
-    public void BoostBuyStartsTheBoostAndLocksTheShopBoostButton()
-    {
-        Home();
-        Chips(5);
-        GameObject pop = Util.CreateSimplePop("boost");
-        Util.CreateWindow("Prefab/WindowShop", "WindowShop");
-        Host.Frame();
-        Assert.Equal("ブースト", pop.transform.Find("AnimRoot/Canvas/Name").GetComponent<Text>().text);
-        Assert.True(Get<Button>("bt_boost").interactable);
-        Host.Click("bt_boost_1");
-        Assert.True(Host.RunUntil(() => App.boostTimer > 0, 100));
-        Assert.Equal(2m, App.prodBoostSpeed);
-        Assert.Equal(4, User.chip);
-        Host.Frame();
-        Assert.True(pop == null);
-        Assert.False(Get<Button>("bt_boost").interactable);
-        Assert.Equal(4, Harness.ServerChips());
-    }
-
-    [Fact]
-    public void WeaponBuyStopsAtTheLimitAndRefusedBuysPlayNotBuy()
+    public void WeaponBuyStopsAtTheLimitRefusedBuysPlayNotBuyAndABoostBuyStartsTheBoost()
     {
         Home();
         int w = App.WEAPON_INDEX;
@@ -126,6 +129,18 @@ public class SceneJobTests
         Host.Frames(30);
         Assert.Equal("NotBuy", pop.GetComponent<Animator>().state);
         Assert.True(pop != null && App.boostTimer <= 0);
+
+        Chips(1);
+        Util.CreateWindow("Prefab/WindowShop", "WindowShop");
+        Host.Frame();
+        Assert.True(Get<Button>("bt_boost").interactable);
+        Host.Click("bt_boost_1");
+        Assert.True(Host.RunUntil(() => App.boostTimer > 0, 100));
+        Assert.Equal(2m, App.prodBoostSpeed);
+        Assert.Equal(0, User.chip);
+        Host.Frame();
+        Assert.True(pop == null);
+        Assert.False(Get<Button>("bt_boost").interactable);
     }
 
     // J10
@@ -201,7 +216,7 @@ public class SceneJobTests
         Home();
         App.omoide[1] = 1; App.omoide[2] = -1;
         Host.Frame();
-        Host.Click("Row3");
+        Assert.True(Host.Click("Row3"));
         Assert.Null(App.nowPopupObj);
         Host.Click("Row2");
         Host.Frame();

@@ -33,7 +33,11 @@ public class ServerJobTests
     [Fact]
     public void BootBindsSettingsShowsTheGameAndFadesTheTitle()
     {
+        Screen.SetResolution(960, 960, true);
         string dir = Harness.Boot();
+        Screen.SetResolution(640, 960, true);
+        Assert.Equal(1f / 6, Camera.main.rect.x, 4); // the square screen is pillarboxed to 640:960
+        Assert.Equal(2f / 3, Camera.main.rect.width, 4);
         Assert.False(ServerManager.instance.Systems.activeSelf);
         Assert.True(Host.RunUntil(() => App.isInit, 100));
         Assert.Equal("1", Server.GetBind("admode"));
@@ -42,7 +46,6 @@ public class ServerJobTests
         Assert.True(Directory.Exists(Path.Combine(dir, "Img")) && Directory.Exists(Path.Combine(dir, "zip")));
         Assert.NotNull(GameObject.Find("Splash"));
         Assert.True(Host.RunUntil(() => GameObject.Find("Splash") == null, 100));
-        Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
     }
 
     [Fact]
