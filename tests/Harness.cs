@@ -17,6 +17,15 @@ public static class Harness
     /// <summary>What the game printed since the last start.</summary>
     public static StringWriter log;
 
+    /// <summary>Read by a test while the server stand-in's threads print to it.</summary>
+    class Log : StringWriter
+    {
+        public override void Write(char value) { lock (this) base.Write(value); }
+        public override void Write(string value) { lock (this) base.Write(value); }
+        public override void Write(char[] buffer, int index, int count) { lock (this) base.Write(buffer, index, count); }
+        public override string ToString() { lock (this) return base.ToString(); }
+    }
+
     public static string Fresh()
     {
         string dir = Path.Combine(Path.GetTempPath(), "zg-" + Guid.NewGuid().ToString("N"));
@@ -65,7 +74,7 @@ public static class Harness
     public static void Start()
     {
         Reset();
-        log = new StringWriter();
+        log = new Log();
         System.Console.SetOut(log);
         App.isLoadingAnim = false; App.isStoryModeAnim = false; App.isFinish = false;
         App.sceneName = "LoadingScene"; App.selectStoryID = 0; App.isMesBoxClick = false; App.isInputWait = false;
