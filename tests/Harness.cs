@@ -81,7 +81,7 @@ public static class Harness
         App.resumeTimer = 0; App.oldResumeTimer = 0; App.enemyLog = new string[4, 4]; App.username = "";
         App.item = null; App.serifs = null; App.isEnemyExist = false; App.showingSerifNum = 0;
         App.boostTimer = 0; App.socialSpreadTimer = 0; App.timerEnemyDwell = 0; App.enemyDamageSum = 0;
-        App.isExpBoost = false; App.postboostMode = 0; App.isPostBoost = false; App.stockTapPoints = 0;
+        App.isExpBoost = false; App.postboostMode = 0; App.isPostBoost = false; App.stockTapPoints = 0; App.tapGage = 0; App.touchPower = 1;
         Scene.Build();
     }
 

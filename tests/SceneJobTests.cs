@@ -101,6 +101,38 @@ public class SceneJobTests
         Assert.True(App.isEnemyExist);
     }
 
+    // J5, J8
+    [Fact]
+    public void TappedProductsSellAtHomeOneASecondPassSaveUpSalesAndStopAtTheGoalAndForAnEnemy()
+    {
+        Harness.Boot();
+        Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene" && App.isStoryModeAnim, 600));
+        StoryController.instance.StoryEnd();
+        Host.Frame();
+        CameraUtility.instance.SceneTrans("TapScene");
+        for (int i = 0; i < 300 && App.tapGage <= 10; i++) { Host.Tap("SerifButton"); Host.Frames(15); }
+        Assert.True(User.IsUserData("T3S"));
+        Assert.Equal(0m, App.prod);
+
+        CameraUtility.instance.SceneTrans("HomeScene");
+        Assert.True(Host.RunUntil(() => App.prod > 0, 40));
+        decimal prod = App.prod; int held = App.tapGage;
+        Host.Frames(95);
+        Assert.Equal(prod + 3 * App.touchPower, App.prod);
+        Assert.Equal(held - 3, App.tapGage);
+        Assert.False(User.IsUserData("T6S"));
+        Assert.True(Host.RunUntil(() => User.IsUserData("T6S"), 300));
+        Assert.Equal(10m, App.prod);
+
+        App.prod = App.gageGoal - 1;
+        Host.Frames(95);
+        Assert.Equal(App.gageGoal, App.prod);
+        App.enemyAppearCheckCnt = 1001; App.tapGage = 5;
+        Host.Frames(95);
+        Assert.True(App.isEnemyExist);
+        Assert.Equal(5, App.tapGage);
+    }
+
     // J9
     [Fact]
     public void WeaponBuyStopsAtTheLimitRefusedBuysPlayNotBuyAndABoostBuyStartsTheBoost()

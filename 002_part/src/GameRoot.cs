@@ -514,6 +514,7 @@ public class GameRoot : MonoBehaviour {
 	float resumeClockTimer = 0;
 	float serifRegistTimer = 0f;
 	float adserifRegistTimer = 0f;
+	float prodSellTimer = 0f;
 	public double debugHighProd;
 	bool isEnemyExist = false;
 	// Update is called once per frame
@@ -556,6 +557,7 @@ public class GameRoot : MonoBehaviour {
 
 		if (!VelriNex.App.isEnemyExist) {
 			UpdateSerif();
+			UpdateProd();
 		}
 		if(VelriNex.App.isEnemyExist != isEnemyExist){
 			isEnemyExist = VelriNex.App.isEnemyExist;
@@ -737,6 +739,17 @@ public class GameRoot : MonoBehaviour {
 				VelriNex.App.enemyAppearCheckCnt=0;
 
 				VelriNex.App.RegistEnemy(0,"出現中","0",System.DateTime.Now.ToString("MM/dd HH:mm"));
+			}
+		}
+	}
+	// 商品はホームでだけ売れる: 1秒に1個、touchPower円
+	void UpdateProd () {
+		prodSellTimer += Time.deltaTime;
+		if (prodSellTimer >= 1) {
+			prodSellTimer = 0;
+			if (VelriNex.App.tapGage > 0 && VelriNex.App.sceneName == "HomeScene") {
+				VelriNex.App.tapGage--;
+				VelriNex.App.AddProd(VelriNex.App.touchPower);
 			}
 		}
 	}
