@@ -9,13 +9,13 @@ using Xunit;
 
 public class SceneJobTests
 {
-    /// <summary>Boots online on a fresh data folder, ends the first run's story 1 and finishes the tutorial.</summary>
-    static string Home()
+    /// <summary>Boots online on a fresh data folder, ends the first run's story 1 and finishes the tutorial unless asked not to.</summary>
+    static string Home(bool tutorialDone = true)
     {
         string dir = Harness.Boot();
         Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene" && App.isStoryModeAnim, 600));
         StoryController.instance.StoryEnd();
-        foreach (string k in new[] { "tutorial_complete", "enable_sns_boost", "enable_enemy_touch", "enable_shop_boost", "enable_exp_touch" })
+        if (tutorialDone) foreach (string k in new[] { "tutorial_complete", "enable_sns_boost", "enable_enemy_touch", "enable_shop_boost", "enable_exp_touch" })
             User.SetData(k, "1");
         Host.Frame();
         return dir;
@@ -105,10 +105,7 @@ public class SceneJobTests
     [Fact]
     public void TappedProductsSellAtHomeOneASecondPassSaveUpSalesAndStopAtTheGoalAndForAnEnemy()
     {
-        Harness.Boot();
-        Assert.True(Host.RunUntil(() => App.sceneName == "StoryModeScene" && App.isStoryModeAnim, 600));
-        StoryController.instance.StoryEnd();
-        Host.Frame();
+        Home(false);
         CameraUtility.instance.SceneTrans("TapScene");
         for (int i = 0; i < 300 && App.tapGage <= 10; i++) { Host.Tap("SerifButton"); Host.Frames(15); }
         Assert.True(User.IsUserData("T3S"));
