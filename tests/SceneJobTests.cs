@@ -38,14 +38,16 @@ public class SceneJobTests
         Host.Pause();
         Assert.True(saved("ruikeiProd,77"));
         Host.Resume();
-        App.ruikeiProd = 88m;
+        App.ruikeiProd = 88m; App.BGM_ID = 2; App.charaSpeed[0] = 3m;
         Host.Quit();
         Assert.True(saved("ruikeiProd,88"));
 
-        App.ruikeiProd = 0m;
+        App.ruikeiProd = 0m; App.BGM_ID = -1;
         Harness.Start();
         Assert.True(Host.RunUntil(() => App.sceneName == "HomeScene", 600));
         Assert.Equal(88m, App.ruikeiProd);
+        Assert.Equal(2, App.BGM_ID);
+        Assert.Equal(3m, App.charaSpeed[0]);
     }
 
     // J6
@@ -215,12 +217,22 @@ public class SceneJobTests
         Host.Frames(30);
         Assert.Equal(15, Harness.ServerChips());
 
+        App.postboostMode = 0; App.isPostBoost = true; // a share whose boost flag alone grants the chips, through LINE
+        SNSManager.instance.PostToLINE("a b #c", "http://x/?y=1&z=2");
+        Assert.Contains("[device] open URL line://msg/text/a%20b%20%23c%20-%20http%3A%2F%2Fx%2F%3Fy%3D1%26z%3D2", Harness.log.ToString());
+        Assert.True(Host.RunUntil(() => GameObject.Find("Dialog") != null, 100));
+        Host.Click("Dialog/Button");
+        Host.Frames(30);
+        Assert.False(App.isPostBoost);
+        Assert.Equal(25, Harness.ServerChips());
+
+        App.postboostMode = 1;
         PlayerPrefs.SetInt("nowCallCnt", int.Parse(Server.GetBind("limitShare_limit")));
         SNSManager.instance.Share("text", "url");
         Assert.True(Host.RunUntil(() => GameObject.Find("Dialog") != null, 100));
         Assert.StartsWith(Server.GetBind("limitShare_limit_mes_jp").Substring(0, 10), Text("Dialog/Message"));
         Host.Frames(90);
-        Assert.Equal(15, User.chip);
+        Assert.Equal(25, User.chip);
     }
 
     // J12
@@ -343,6 +355,13 @@ public class SceneJobTests
         App.sceneName = "StoryModeScene"; Host.Frame();
         Assert.Equal("bgm_story", bgm.clip.name);
         App.isStoryModeAnim = false; App.sceneName = "HomeScene";
+        File.WriteAllBytes(Path.Combine(dir, "bgm.wav"), new byte[] { 1, 2, 3 });
+        SoundManager.instance.Play("bgm.wav", true);
+        Host.Frames(2);
+        Assert.Equal("bgm.wav", bgm.clip.name);
+        App.isEnemyExist = true; Host.Frame();
+        Assert.Equal("bgm_enemy", bgm.clip.name);
+        App.isEnemyExist = false;
 
         File.WriteAllBytes(Path.Combine(dir, "se.wav"), new byte[] { 1, 2, 3 });
         SoundManager.instance.Play("se.wav", false);

@@ -61,12 +61,18 @@ public class ServerJobTests
     }
 
     [Fact]
-    public void AnEventCgAlreadyUnpackedIsNotFetchedAgain()
+    public void AnEventCgAlreadyUnpackedOrDownloadedIsNotFetchedAgain()
     {
-        Harness.Boot(true, "eventcg_0");
+        string dir = Harness.Boot(true, "eventcg_0");
         Assert.True(Host.RunUntil(() => App.isLoadingAnim, 100));
         Assert.True(Host.RunUntil(() => !App.isLoadingAnim, 300));
         Assert.DoesNotContain("downloadfile", Harness.log.ToString());
+
+        using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, "zip/eventcg_1.zip")), System.IO.Compression.ZipArchiveMode.Create))
+            zip.CreateEntry("eventcg_1/eventCG_1_1.png");
+        Assert.True(ServerManager.instance.Download(Server.APP_ROOT + "/zip/eventcg_1/eventcg_1", "eventcg_1.zip", "zip", 10f));
+        Assert.True(File.Exists(Path.Combine(dir, "eventcg_1/eventCG_1_1.png")));
+        Assert.DoesNotContain("eventcg_1", Harness.log.ToString());
     }
 
     [Fact]
@@ -179,6 +185,17 @@ public class ServerJobTests
         Assert.Contains("[dialog] " + App.Rep(App.GetLang("server_error_title")), Harness.log.ToString());
         Assert.Equal(2, DialogManager.instance.transform.childCount); // the chip sync's and the settings download's
         Assert.Empty(Host.errors);
+
+        // A buy whose upload fails is refused and refunded; tap points whose upload fails wait for the next one.
+        User.chip = 20; App.stockTapPoints = 5;
+        bool? paid = null;
+        Harness.Sync(ServerManager.instance.SubChip(b => paid = b, 10));
+        Assert.False(paid);
+        Assert.Equal(20, User.chip);
+        Assert.Equal(5, App.stockTapPoints);
+        Harness.Online();
+        Harness.Sync(ServerManager.instance.LocalToServer());
+        Assert.Equal(25, Harness.ServerChips());
     }
 
     [Fact]

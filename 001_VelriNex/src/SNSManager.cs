@@ -42,7 +42,7 @@ public class SNSManager : MonoBehaviour
     }
     /// <summary>
     /// On "OK", the server limit call decides whether the reward is granted. ShareDataInit runs
-    /// once that coroutine has started, which may be before its callback.
+    /// in its callback, after the reward, and at once for any other status.
     /// </summary>
     public void OnPostFacebook(string status)
     {
@@ -55,6 +55,7 @@ public class SNSManager : MonoBehaviour
                 {
                     ShareProcess();
                 }
+                ShareDataInit();
             }));
 
         }
@@ -66,7 +67,7 @@ public class SNSManager : MonoBehaviour
         {
             Debug.Log("OnPostFacebook NotFound");
         }
-        ShareDataInit();
+        if (status != "OK") ShareDataInit();
     }
     public void OnPostTwitter(string status)
     {
@@ -79,6 +80,7 @@ public class SNSManager : MonoBehaviour
                 {
                     ShareProcess();
                 }
+                ShareDataInit();
             }));
         }
         else if (status == "Cancel")
@@ -89,7 +91,7 @@ public class SNSManager : MonoBehaviour
         {
             Debug.Log("OnPostTwitter NotFound");
         }
-        ShareDataInit();
+        if (status != "OK") ShareDataInit();
     }
     public void OnPostLINE(string status)
     {
@@ -102,6 +104,7 @@ public class SNSManager : MonoBehaviour
                 {
                     ShareProcess();
                 }
+                ShareDataInit();
             }));
             
         }
@@ -113,7 +116,7 @@ public class SNSManager : MonoBehaviour
         {
             Debug.Log("OnPostLINE NotFound");
         }
-        ShareDataInit();
+        if (status != "OK") ShareDataInit();
     }
     private void ShareDataInit()
     {
@@ -220,7 +223,7 @@ public class SNSManager : MonoBehaviour
 			{
 				messaage += " - " + url;
 			}
-			String uri = String.Format ("line://msg/{0}/{1}", target, messaage);
+			String uri = String.Format ("line://msg/{0}/{1}", target, Uri.EscapeDataString (messaage));
 			Application.OpenURL (uri);
 		} 
 		else
@@ -264,6 +267,8 @@ public class SNSManager : MonoBehaviour
 				AndroidJavaObject fileObj = new AndroidJavaObject ("java.io.File", new object[]{imagePath});
 				sendIntObj.Call<AndroidJavaObject> ("putExtra", 
 					new object[]{ "android.intent.extra.STREAM", uriClass.CallStatic<AndroidJavaObject> ("fromFile", new object[]{fileObj}) });
+				uriClass.Dispose ();
+				fileObj.Dispose ();
 			}
 
 			// The Unity activity is looked up once and kept in static fields.
@@ -278,6 +283,7 @@ public class SNSManager : MonoBehaviour
 				activity = clazz.GetStatic<AndroidJavaObject> ("currentActivity");
 			}
 			activity.Call ("startActivity", new object[]{chooserObj});
+			chooserObj.Dispose ();
 
 			// Facebook and Twitter shares count as posted as soon as the chooser starts. The
 			// outcome of the share is not awaited.

@@ -207,7 +207,7 @@ public class ServerManager : MonoBehaviour
             }else{
                 if(File.Exists( Application.persistentDataPath + "/zip/" + name )){
                     status = (int)ProcStatus.Stop;
-                    Zipper.UnZip( p + ".zip" );
+                    Zipper.UnZip( Application.persistentDataPath + "/zip/" + name );
                     return true;
                 }
             }
@@ -255,8 +255,10 @@ public class ServerManager : MonoBehaviour
 
         if(  User.chip >= price){
             User.chip -= price;
-            yield return StartCoroutine( LocalToServer() );
-            callback(true);
+            bool isUploaded = false;
+            yield return StartCoroutine( LocalToServer( res => isUploaded = res ) );
+            if( !isUploaded ) User.chip += price;
+            callback(isUploaded);
         }else{
             callback(false);
         }
@@ -283,6 +285,7 @@ public class ServerManager : MonoBehaviour
 
         User.chip += App.stockTapPoints;
         Debug.Log("get tapjoy point :" + App.stockTapPoints);
+        int tapPoints = App.stockTapPoints;
         App.stockTapPoints = 0;
 
 		string key = EncryptRJ256(sKy,sIV,uid+pass+ time + "sylaria");
@@ -311,6 +314,8 @@ public class ServerManager : MonoBehaviour
                 string mes = App.Rep(App.GetLang("server_error_mes") , null );
                 DialogManager.instance.ShowSubmitDialog( title , mes , b => {}  );
                 
+                User.chip -= tapPoints;
+                App.stockTapPoints += tapPoints;
                 isLock = false;
 
                 if(callback != null)callback(false);
@@ -379,7 +384,7 @@ public class ServerManager : MonoBehaviour
             }
             int oldchip = User.chip;
             Debug.Log("---before:" + oldchip);
-            int.TryParse(www.text , out User.chip);
+            if( !int.TryParse(www.text , out User.chip) ) User.chip = oldchip;
             int newchip = User.chip;
             Debug.Log("---after:" + newchip);
             if( newchip > oldchip && isShowRenewInfo ){
@@ -422,6 +427,7 @@ public class ServerManager : MonoBehaviour
 
         if( a == 0 || b == 0 ){
             Debug.Log("データの取得に失敗");
+            callback(false);
             yield break;
         }
 

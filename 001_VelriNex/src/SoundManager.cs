@@ -30,6 +30,7 @@ public class SoundManager : MonoBehaviour
 
     void Update(){
 
+        int oldID = bgmID;
         bgmID = 0;
         if( App.isEnemyExist )
             bgmID = 1;
@@ -38,7 +39,8 @@ public class SoundManager : MonoBehaviour
         else if( App.isStoryModeAnim && App.sceneName == "StoryModeScene" )
             bgmID = 2;
 
-        if( BGMsource.clip == BGM[ bgmID ])return;
+        // A clip played with PlayBGM stays until the game state asks for another track.
+        if( BGMsource.clip == BGM[ bgmID ] || ( oldID == bgmID && BGMsource.clip != null ))return;
         BGMsource.Stop();
         BGMsource.clip = BGM[ bgmID ];
         BGMsource.Play();
@@ -58,8 +60,8 @@ public class SoundManager : MonoBehaviour
                 }else{
                     PlaySE( path );
                 }
-                return;
             }
+            return;
         }
         StartCoroutine( GetAudioClip( path , isLoop ));
     }
@@ -72,6 +74,7 @@ public class SoundManager : MonoBehaviour
             yield return www;
             if( www.error != null){
                 Debug.Log( www.error );
+                clips.Remove(path);
                 
             }else{
 

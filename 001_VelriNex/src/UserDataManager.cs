@@ -133,7 +133,7 @@ public class UserDataManager : MonoBehaviour {
 		User.SetData("boostTimer", "" + App.boostTimer);
 		User.SetData("socialSpreadTimer", "" + App.socialSpreadTimer);
 		User.SetData("backgroundID", "" + App.backgroundID);
-		User.SetData("BGM_ID", "" + App.backgroundID);
+		User.SetData("BGM_ID", "" + App.BGM_ID);
 		User.SetData("prodBoostSpeed", "" + App.prodBoostSpeed);
 		User.SetData("enemyID", "" + App.enemyID);
 		User.SetData("enemyGold", "" + App.enemyGold);
@@ -264,6 +264,7 @@ public class UserDataManager : MonoBehaviour {
 		for (int i = 0; i < App.borrowNum.Length; i++) int.TryParse(User.GetData("borrowNum_" + (i)), out App.borrowNum[i]);
 		for (int i = 0; i < App.charaNum.Length; i++) int.TryParse(User.GetData("charaNum_" + (i)), out App.charaNum[i]);
 		for (int i = 0; i < App.charaCost.Length; i++) decimal.TryParse(User.GetData("charaCost_" + (i)), out App.charaCost[i]);
+		for (int i = 0; i < App.charaSpeed.Length; i++) decimal.TryParse(User.GetData("charaSpeed_" + (i)), out App.charaSpeed[i]);
 		for (int i = 0; i < App.itemNum.Length; i++) int.TryParse(User.GetData("itemNum_" + (i)), out App.itemNum[i]);
 		for (int i = 0; i < App.itemLimit.Length; i++) int.TryParse(User.GetData("itemLimit_" + (i)), out App.itemLimit[i]);
 		for (int i = 0; i < App.itemCost.Length; i++) decimal.TryParse(User.GetData("itemCost_" + (i)), out App.itemCost[i]);

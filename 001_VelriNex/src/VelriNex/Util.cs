@@ -262,12 +262,12 @@ namespace VelriNex
                 }
             }
             string path = UnityEngine.Application.persistentDataPath + "/" + file;
-            // The 16x16 size is a placeholder. LoadImage resizes the texture to the decoded image.
-            tex = new Texture2D(16,16,TextureFormat.ARGB32,false);
             if (!File.Exists(path))
             {
                 return null;
             }
+            // The 16x16 size is a placeholder. LoadImage resizes the texture to the decoded image.
+            tex = new Texture2D(16,16,TextureFormat.ARGB32,false);
             tex.LoadImage(File.ReadAllBytes(path));
             tex.filterMode = FilterMode.Trilinear;
 
