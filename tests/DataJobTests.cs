@@ -209,11 +209,14 @@ public class DataJobTests : IDisposable
             return GameObject.Find("SerifButton");
         };
         GameObject first = bubble();
-        App.tapGage = 0;
-        Assert.True(Host.Tap("SerifButton"));
+        App.tapGage = 0; App.showingSerifNum += 2; first.name = "held";
+        int shown = App.showingSerifNum;
+        Assert.True(Host.Tap("held"));
         Assert.Equal(1, App.tapGage);
         Assert.NotNull(GameObject.Find("effect_get_anger"));
+        Host.Tap("held"); // the finger stays on the bubble for another frame
         Assert.True(Host.RunUntil(() => first == null, 60));
+        Assert.True(App.showingSerifNum >= shown - 1);
 
         GameObject second = bubble();
         App.tapGage = App.tapGageMax - 1; App.boostTimer = 60; App.prodBoostSpeed = 5;

@@ -38,7 +38,7 @@ public class SceneJobTests
         Host.Pause();
         Assert.True(saved("ruikeiProd,77"));
         Host.Resume();
-        App.ruikeiProd = 88m; App.BGM_ID = 2; App.charaSpeed[0] = 3m;
+        App.ruikeiProd = 88m; App.BGM_ID = 2; App.charaSpeed[0] = 3m; App.username = "Hana, Jr.";
         Host.Quit();
         Assert.True(saved("ruikeiProd,88"));
 
@@ -48,6 +48,7 @@ public class SceneJobTests
         Assert.Equal(88m, App.ruikeiProd);
         Assert.Equal(2, App.BGM_ID);
         Assert.Equal(3m, App.charaSpeed[0]);
+        Assert.Equal("Hana, Jr.", App.username);
     }
 
     // J6
@@ -419,6 +420,15 @@ public class SceneJobTests
         Assert.Equal(1, DamageDisp.cnt);
         Assert.True(Host.RunUntil(() => DamageDisp.cnt == 0, 80));
         Assert.False(slot.gameObject.activeSelf);
+        DamageDisp first = DamageDisp.instance;
+        new GameObject("DamageDisp2").AddComponent<DamageDisp>().prefab = first.prefab; // a second one starts while a number shows
+        first.Init("-5", Vector3.zero); // the slot is reused for fewer digits
+        Host.Frame();
+        Assert.Same(first, DamageDisp.instance);
+        Assert.True(first != null && slot.gameObject.activeSelf);
+        Assert.Equal(new[] { -24f, 0f }, slot.Cast<Transform>().Select(t => t.localPosition.x));
+        Assert.True(Host.RunUntil(() => DamageDisp.cnt == 0, 80));
+        Assert.Empty(Host.errors);
 
         Host.Frames(62);
         Assert.Contains("FPS ave", Text("Console"));

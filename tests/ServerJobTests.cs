@@ -20,13 +20,14 @@ public class ServerJobTests
 
     static int Rows() { return GameObject.Find("StoryContents").transform.childCount; }
 
-    /// <summary>Lets only the server's clock through, so the chip requests fail after the time is known.</summary>
-    class TimeOnlyProxy : IWebProxy
+    /// <summary>Lets through to the server stand-in only the paths asked for; the other requests fail.</summary>
+    class PathProxy : IWebProxy
     {
         readonly Uri server;
-        public TimeOnlyProxy(Uri server) { this.server = server; }
+        readonly Func<string, bool> through;
+        public PathProxy(Func<string, bool> through) { Harness.Online(); server = ((WebProxy)WebRequest.DefaultWebProxy).Address; this.through = through; }
         public ICredentials Credentials { get; set; }
-        public Uri GetProxy(Uri u) { return new Uri(u.AbsolutePath.StartsWith("/spapp/time") ? server.ToString() : "http://127.0.0.1:1"); }
+        public Uri GetProxy(Uri u) { return new Uri(through(u.AbsolutePath) ? server.ToString() : "http://127.0.0.1:1"); }
         public bool IsBypassed(Uri u) { return false; }
     }
 
@@ -49,15 +50,22 @@ public class ServerJobTests
     }
 
     [Fact]
-    public void LoadingSceneFetchesTheSplitEventCgJoinsAndUnzipsIt()
+    public void LoadingSceneFetchesTheSplitEventCgJoinsAndUnzipsItAndAPartThatFailedOnTheNextStart()
     {
-        string dir = Harness.Boot();
+        string dir = Harness.Boot(true, null, new PathProxy(p => !p.EndsWith("eventcg_0_2.downloadfile")));
         Assert.True(Host.RunUntil(() => App.isLoadingAnim, 100));
         Assert.True(Host.RunUntil(() => !App.isLoadingAnim, 300));
-        Assert.True(File.Exists(Path.Combine(dir, "eventcg_0/eventCG_0_1.png")));
-        Assert.Empty(Directory.GetFiles(Path.Combine(dir, "zip"), "*.downloadfile"));
+        Assert.Contains("Failed UnZIP", Harness.log.ToString());
         Assert.Contains("eventcg_0_3.downloadfile 200", Harness.log.ToString());
         Assert.Contains("eventcg_0_1.downloadfile 200", Harness.log.ToString());
+
+        Harness.Online();
+        Harness.Start();
+        Assert.True(Host.RunUntil(() => !App.isLoadingAnim && App.sceneName != "LoadingScene", 300));
+        Assert.True(File.Exists(Path.Combine(dir, "eventcg_0/eventCG_0_1.png")));
+        Assert.Empty(Directory.GetFiles(Path.Combine(dir, "zip"), "*.downloadfile"));
+        Assert.Contains("eventcg_0_2.downloadfile 200", Harness.log.ToString());
+        Assert.DoesNotContain("eventcg_0_1.downloadfile", Harness.log.ToString());
     }
 
     [Fact]
@@ -178,8 +186,7 @@ public class ServerJobTests
     [Fact]
     public void ServerFailuresAtBootShowTheErrorDialogAndLeaveTheSyncUnlocked()
     {
-        Harness.Online();
-        Harness.Boot(true, null, new TimeOnlyProxy(((WebProxy)WebRequest.DefaultWebProxy).Address));
+        Harness.Boot(true, null, new PathProxy(p => p.StartsWith("/spapp/time")));
         Assert.True(Host.RunUntil(() => App.isInit, 100));
         Assert.False(ServerManager.isLock);
         Assert.Contains("[dialog] " + App.Rep(App.GetLang("server_error_title")), Harness.log.ToString());

@@ -32,6 +32,7 @@ public static class Zipper
 
             byte[] array_data = new byte[1];
 
+            try{
             for(int i = 0 ; i < splitcnt ; i++){
                 string split_file = string.Format( dirname + "/" + filename + "_{0}.downloadfile" , i+1  );
                 byte[] data = Convert.FromBase64String(File.ReadAllText(split_file));
@@ -49,7 +50,6 @@ public static class Zipper
 
             Debug.Log("Write Success");
 
-            try{
                 ZipUtil.Unzip(mon , Application.persistentDataPath );
 
                 for(int i = 0 ; i < splitcnt ; i++){

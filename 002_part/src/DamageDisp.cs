@@ -38,11 +38,11 @@ public class DamageDisp : MonoBehaviour
 	/// </summary>
 	private void Start ()
 	{
-		// A second instance destroys the existing instance's component and returns. It never
-		// registers itself, so this one is left without a pool.
+		// A second instance stops and destroys itself, so the registered one keeps its pool.
 		if (instance != null)
 		{
-			Destroy (instance);
+			enabled = false;
+			Destroy (this);
 			return;
 		}
 		instance = this;
@@ -115,15 +115,17 @@ public class DamageDisp : MonoBehaviour
 		// オブジェクト種別ごと
 		if (prefab.name == "DamageDispNum")
 		{
-			// A reused slot keeps its digit children. Only as many as the text needs are set, and
-			// any extras keep their old sprite.
+			// A reused slot keeps its digit children. As many as the text needs are set and centred
+			// again, and any extras are removed.
 			foreach (Transform childa in pool[index].transform)
 			{
 				if (textAnimCnt >= text.Length)
 				{
-					break;
+					Destroy (childa.gameObject);
+					continue;
 				}
 				
+				childa.localPosition = new Vector3 (textAnimCnt * 24 - padding, 0, -0.01f);
 				SpriteRenderer sr = childa.GetComponent<SpriteRenderer> ();
 				sr.sprite = Util.GetSprite (
 					"ui/tap_" + text [textAnimCnt] + ".png", Util.center, false);

@@ -658,9 +658,8 @@ public class GameRoot : MonoBehaviour {
 		if (serifRegistTimer > speed) {
 			serifRegistTimer = 0;
 			
-			// The count can go one above ShowingSerifNumMAX, because the check is <= before the
-			// increment.
-			if (VelriNex.App.showingSerifNum <= VelriNex.App.ShowingSerifNumMAX) {
+			// The count stops at ShowingSerifNumMAX.
+			if (VelriNex.App.showingSerifNum < VelriNex.App.ShowingSerifNumMAX) {
 				VelriNex.App.showingSerifNum++;
 			}
 		}

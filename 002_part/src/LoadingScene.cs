@@ -149,7 +149,7 @@ public class LoadingScene : MonoBehaviour {
 					isDownload = ServerManager.instance.Download(Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile + "" + "", nowloadFile, "zip", 10f, splitcounter);
 
 
-					splitcounter--;
+					if (isDownload) splitcounter--;
 				}
 
 

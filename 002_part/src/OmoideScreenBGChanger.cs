@@ -29,12 +29,12 @@ public class OmoideScreenBGChanger : MonoBehaviour
 		// popupID starts at 0, so the first Update reloads the image once even though Start
 		// already set it.
 		if(popupID != App.selectOmoideID){
-			anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
+			anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_{1}", App.selectOmoideID, isChange ? 1 : 0));
 			popupID = App.selectOmoideID;
 		}
 
-		// Changing the selected event reloads "_0", but isChange still holds the old flag, so the
-		// next flip still loads the right variant.
+		// Changing the selected event reloads the variant that isChange holds; a flip of the flag
+		// then loads the other one.
 		if(isChange != App.isDestroyedBGChange){
 			if (isChange == false && App.isDestroyedBGChange == true) {
 				anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_1", App.selectOmoideID));

@@ -131,9 +131,8 @@ public class SerifButton : MonoBehaviour {
             return;
         }
 
-        // Guard so one bubble adds to the gauge only once.
+        // Guard so one bubble adds to the gauge and fades only once.
         if (isClicked) {
-            StartCoroutine(Disappear());
             return;
         }
 

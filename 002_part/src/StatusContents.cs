@@ -89,8 +89,9 @@ public class StatusContents : MonoBehaviour
 		Transform tf = rowDailyWork.transform.FindDeep("Image" + (i + 1)).transform;
 		var btn = tf.GetComponent<Button>();
 		// Adds the click listener only when the button has no persistent listeners, so refreshes
-		// do not stack it on buttons set up that way.
+		// do not stack it on buttons set up that way; a refresh replaces the one it added before.
 		if (btn.onClick.GetPersistentEventCount() == 0) {
+			btn.onClick.RemoveAllListeners();
 			btn.onClick.AddListener(() => {
 				if (!User.IsUserData("tutorial_complete")) return;
 				// App.isEventClickTrigger lets only one event click through until the popup it
@@ -125,6 +126,7 @@ public class StatusContents : MonoBehaviour
 		GameObject rowStory = transform.FindDeep("RowStory");
 		var btn = rowStory.transform.FindDeep("Image" + i).GetComponent<Button>();
 		if (btn.onClick.GetPersistentEventCount() == 0) {
+			btn.onClick.RemoveAllListeners();
 			btn.onClick.AddListener(() => {
 				if (!User.IsUserData("tutorial_complete")) return;
 				if (!App.isEventClickTrigger) {
@@ -152,6 +154,7 @@ public class StatusContents : MonoBehaviour
 		if (test != null) {
 			var btn2 = rowSubStory.transform.FindDeep("Image" + i).GetComponent<Button>();
 			if (btn2.onClick.GetPersistentEventCount() == 0) {
+				btn2.onClick.RemoveAllListeners();
 				btn2.onClick.AddListener(() => {
 					if (!User.IsUserData("tutorial_complete")) return;
 					if (!App.isEventClickTrigger) {

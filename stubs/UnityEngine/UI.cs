@@ -20,6 +20,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
+        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke() { InvokePersistent(); foreach (UnityAction a in calls.ToArray()) a(); }
     }
     public class UnityEvent<T0> : UnityEventBase

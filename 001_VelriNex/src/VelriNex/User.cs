@@ -63,9 +63,9 @@ namespace VelriNex
 
             foreach (string lineStr in lineArray)
             {
-                // Save writes key,value lines without escaping, so values must not contain commas
-                // or newlines; anything after a second comma is dropped here.
-                string[] sliceArray = lineStr.Split("," [0]);
+                // Save writes key,value lines without escaping, so values must not contain
+                // newlines; a value keeps any commas after the first.
+                string[] sliceArray = lineStr.Split(new char[] { ',' }, 2);
                 string key = sliceArray [0];
                 if (key == string.Empty)
                 {
