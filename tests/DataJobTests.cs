@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using VelriNex;
@@ -197,6 +198,7 @@ public class DataJobTests : IDisposable
         Start();
         PlayerPrefs.SetInt("stage", 2);
         Start();
+        App.serifs[App.stage - 1] = App.serifs[App.stage - 1].Where(line => line != "").ToArray(); // bubbles that have something to say
         float interval = App.levelDesign[App.stage - 1][5];
         Host.Frames((int)(interval * 30) - 5);
         Assert.Equal(0, App.showingSerifNum);
@@ -222,6 +224,14 @@ public class DataJobTests : IDisposable
         App.tapGage = App.tapGageMax - 1; App.boostTimer = 60; App.prodBoostSpeed = 5;
         Host.Tap("SerifButton");
         Assert.Equal(App.tapGageMax, App.tapGage);
+        App.isEnemyExist = true; Host.Frames(5); App.isEnemyExist = false; // an enemy comes while it fades
         Assert.True(Host.RunUntil(() => second == null, 60));
+
+        Host.Frame();
+        shown = App.showingSerifNum;
+        App.serifs[App.stage - 1] = new[] { "" }; // a bubble with nothing to say
+        App.showingSerifNum++;
+        Host.Frames(2);
+        Assert.Equal(shown, App.showingSerifNum);
     }
 }

@@ -126,11 +126,14 @@ public class ServerJobTests
         Assert.Contains("fukidasi1 \"あなたの名前を教えて。\"", Host.Screen());
         Host.Frames(5);
         Assert.True(App.isInputWait);
+        Host.Click("StoryContents"); // a click while the name is asked
         Host.TypeText("InputRow", "Hana");
         Assert.Equal("Hana", App.username);
         Assert.False(App.isInputWait);
 
         Assert.True(Host.RunUntil(() => App.isInputWait, 100));
+        Host.Frames(5);
+        Assert.True(App.isInputWait);
         Assert.DoesNotContain("[story1_chara]", Host.Screen());
         Assert.Equal(4, Rows());
         Assert.Contains("\"Hanaさん、これからよろしくね。\"", Host.Screen());
@@ -243,6 +246,14 @@ public class ServerJobTests
         Assert.Equal(1, App.itemNum[App.WEAPON_INDEX]);
         Assert.Null(App.enemyLog[0, 0]);
 
+        App.resumeTimer = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 120; // two minutes of play since the server's time came
+        Host.Frames(30 * 120);
+        Host.Pause();
+        Host.Resume();
+        Host.Frames(3);
+        Assert.Equal(1, App.itemNum[App.WEAPON_INDEX]);
+
+        Harness.log.GetStringBuilder().Clear();
         User.DeleteData("resumeTimer");
         Host.Pause();
         Assert.DoesNotContain("[notification]", Harness.log.ToString());

@@ -540,11 +540,11 @@ public class GameRoot : MonoBehaviour {
 
 
 		resumeClockTimer += Time.deltaTime;
-		// App.resumeTimer counts whole minutes of unpaused play. The sub-minute remainder is
-		// discarded on each tick.
-		if (resumeClockTimer >= 60) {
+		// App.resumeTimer, the server's time in seconds, counts on through unpaused play, one
+		// whole second at a time.
+		if (resumeClockTimer >= 1) {
 			VelriNex.App.resumeTimer++;
-			resumeClockTimer = 0;
+			resumeClockTimer -= 1;
 		}
 		
 

@@ -80,7 +80,8 @@ public class SerifButton : MonoBehaviour {
                 uitext.text = App.Rep(App.serifs[App.stage - 1][Random.Range(0, App.serifs[App.stage - 1].Length)]);
                 if (uitext.text == "") {
                     // An empty line after Rep means this bubble has nothing to say, so it removes
-                    // itself.
+                    // itself and gives its place back.
+                    App.showingSerifNum--;
                     Destroy(gameObject);
                 }
             }
@@ -93,6 +94,12 @@ public class SerifButton : MonoBehaviour {
     }
 
     bool isClicked;
+    // A fade stopped by the collector's deactivation (an enemy visit) goes on when it comes back.
+    void OnEnable()
+    {
+        if (isClicked) StartCoroutine(Disappear());
+    }
+
     void OnMouseDown()
     {
         if (gameObject.name != "AdSerifButton") {

@@ -271,7 +271,7 @@ public class StoryController : MonoBehaviour
 			App.isInputWait = true;
 
 			GameObject rowObj = Util.CreateGameObject("Prefab/InputRow", "InputRow", storycontents.transform);
-			rowObj.GetComponentInChildren<InputField>().onEndEdit.AddListener(s => { App.username = s; User.SetData("username", s); App.isInputWait = false; });
+			rowObj.GetComponentInChildren<InputField>().onEndEdit.AddListener(s => { App.username = s; User.SetData("username", s); App.isInputWait = false; App.isMesBoxClick = false; });
 			rowObj.transform.SetAsFirstSibling();
 
 			// Blocks the story until some other code clears App.isInputWait.

@@ -55,9 +55,9 @@ namespace UnityEngine
         internal static void Awake(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb == null || mb.awoken) return;
-            mb.awoken = true;
-            Message(mb, "Awake");
+            if (mb == null) return;
+            if (!mb.awoken) { mb.awoken = true; Message(mb, "Awake"); }
+            if (mb.enabled) Message(mb, "OnEnable");
         }
         internal static void Activate(GameObject g)
         {
