@@ -55,7 +55,7 @@ public class BoostBuyButton : MonoBehaviour, IPointerClickHandler
 			return;
 		}
 
-		// Column 3 of this item row is read as the price.
+		// The item row's COST column is read as the price.
 		string[] list = App.item[this.boostID];
 		decimal prc = 0m;
 		// チュートリアルかそうでないか
@@ -76,7 +76,7 @@ public class BoostBuyButton : MonoBehaviour, IPointerClickHandler
 		{
 			// The price is parsed only after the tutorial. During the tutorial, allowed boosts
 			// pass a price of 0. A parse failure also leaves 0.
-			decimal.TryParse (list [3], out prc);
+			decimal.TryParse (list [(int)ITEM_CSV.COST], out prc);
 		}
 
 

@@ -351,9 +351,9 @@ public class GameRoot : MonoBehaviour {
 			VelriNex.App.itemCost[i] = num;
 			decimal.TryParse(VelriNex.App.item[i][(int)VelriNex.ITEM_CSV.COST],out VelriNex.App.itemCost[i]);
 		}
-		VelriNex.App.dailywork = new int[10];
-		VelriNex.App.omoide = new int[11];
-		VelriNex.App.cntLookedStory = new int[12];
+		VelriNex.App.dailywork = new int[VelriNex.App.DAILYWORK_MAX];
+		VelriNex.App.omoide = new int[VelriNex.App.OMOIDE_MAX];
+		VelriNex.App.cntLookedStory = new int[VelriNex.App.STORY_MAX];
 
 		VelriNex.App.isAnnotation = new bool[System.Enum.GetNames (typeof(VelriNex.ANNOTATION_COLUMN)).Length][];
 		VelriNex.App.isAnnotation[(int)VelriNex.ANNOTATION_COLUMN.DAILYWORK] = new bool[VelriNex.App.dailywork.Length];

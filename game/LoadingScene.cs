@@ -131,7 +131,7 @@ public class LoadingScene : MonoBehaviour {
 
 
 			//通信中は待機
-			while (ServerManager.instance.status == 1) {
+			while (ServerManager.instance.status == (int)ProcStatus.Download) {
 
 				yield return null;
 
@@ -160,16 +160,16 @@ public class LoadingScene : MonoBehaviour {
 
 
 
-				// alreadyLoading counts only parts accepted while status stayed 0; later progress
+				// alreadyLoading counts only parts accepted while the status stayed Stop; later progress
 				// text is measured from it.
-				if (ServerManager.instance.status == 0 && isDownload) alreadyLoading++; else break;
+				if (ServerManager.instance.status == (int)ProcStatus.Stop && isDownload) alreadyLoading++; else break;
 
 			}
 			#endregion
 
 
 			//通信中は待機
-			while (ServerManager.instance.status == 1) {
+			while (ServerManager.instance.status == (int)ProcStatus.Download) {
 
 				yield return null;
 
@@ -177,8 +177,8 @@ public class LoadingScene : MonoBehaviour {
 
 
 			#region checks Error after Update, and unzip
-			// Status 2 skips downloading the rest and unzipping this archive.
-			if (ServerManager.instance.status != 2) {
+			// download_complete skips downloading the rest and unzipping this archive.
+			if (ServerManager.instance.status != (int)ProcStatus.download_complete) {
 
 
 
@@ -223,11 +223,11 @@ public class LoadingScene : MonoBehaviour {
 
 
 				//終了しているかを確認
-				while (ServerManager.instance.status == 1)
+				while (ServerManager.instance.status == (int)ProcStatus.Download)
 					yield return null;
 
 
-				// Unzips only after status leaves 1, so the last part is on disk first.
+				// Unzips only after the status leaves Download, so the last part is on disk first.
 				Zipper.UnZip(Application.persistentDataPath + "/zip/" + nowloadFile + ".zip", splitMAX);
 
 
@@ -237,7 +237,7 @@ public class LoadingScene : MonoBehaviour {
 
 		}
 
-		// Cleared once every archive in zipname has been handled, even ones skipped on status 2.
+		// Cleared once every archive in zipname has been handled, even ones skipped on download_complete.
 		App.isLoadingAnim = false;
 
 	}

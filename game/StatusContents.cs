@@ -201,7 +201,7 @@ public class StatusContents : MonoBehaviour
 	{
 		if (id < 0) return;
 
-		App.isAnnotation[1][id] = false;
+		App.isAnnotation[(int)ANNOTATION_COLUMN.DAILYWORK][id] = false;
 
 		StartCoroutine(EvoShare(id, (int evoRes) => {
 			// The popup key is one-based, so id 0 opens "dailywork_1".
@@ -216,7 +216,7 @@ public class StatusContents : MonoBehaviour
 		// cleared at id - 1.
 		if (id < 1) return;
 
-		App.isAnnotation[3][id - 1] = false;
+		App.isAnnotation[(int)ANNOTATION_COLUMN.STORY][id - 1] = false;
 		StoryController.instance.StoryInit(id);
 		CameraUtility.instance.SceneTrans("StoryModeScene");
 	}
@@ -226,7 +226,7 @@ public class StatusContents : MonoBehaviour
 		if (id < 1) return;
 
 		App.selectStoryID = id - 1;
-		App.isAnnotation[3][id - 1] = false;
+		App.isAnnotation[(int)ANNOTATION_COLUMN.STORY][id - 1] = false;
 		Util.CreateGameObject("Prefab/SubStoryMemoirsPopup", "SubStoryMemoirsPopup");
 	}
 

@@ -15,7 +15,7 @@ public class WeaponBuyButton : MonoBehaviour, IPointerClickHandler
         string[] weaponParam = App.item[App.WEAPON_INDEX];
         decimal weaponAddGage = 0;
         // On a parse failure weaponAddGage stays 0.
-        decimal.TryParse(weaponParam[3], out weaponAddGage);
+        decimal.TryParse(weaponParam[(int)ITEM_CSV.COST], out weaponAddGage);
 
         if (eventdata.clickCount == 1) {
             StartCoroutine(InputManager.instance.CostCheck(

@@ -206,7 +206,7 @@ namespace VelriNex
                     App.selectStoryID = sid;
                     Debug.Log("ストーリーID:" + sid + "が解放されました"); 
                     App.cntLookedStory[sid - 1] = 1;
-                    App.isAnnotation[3][sid - 1] = true;
+                    App.isAnnotation[(int)ANNOTATION_COLUMN.STORY][sid - 1] = true;
                 }
             }
             return obj;
