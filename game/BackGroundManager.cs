@@ -115,10 +115,7 @@ public class BackGroundManager : MonoBehaviour {
             "old:" + App.oldResumeTimer + System.Environment.NewLine);
         
         //経過時間を計算
-        var nowResumeTimer = App.resumeTimer;
-        var oldResumeTimer = App.oldResumeTimer;
-
-        var subTime = nowResumeTimer - oldResumeTimer;
+        var subTime = App.resumeTimer - App.oldResumeTimer;
         // Less than one interval away means no attack to settle.
         if(subTime < App.notificationInterval){
             return;
@@ -165,7 +162,7 @@ public class BackGroundManager : MonoBehaviour {
             }
         }
         //回数分武器を減らす必要がある
-        App.itemNum[App.WEAPON_INDEX] = Mathf.Clamp(App.itemNum[App.WEAPON_INDEX] - (int)loopCnt,0,999);
+        App.itemNum[App.WEAPON_INDEX] = Mathf.Clamp(App.itemNum[App.WEAPON_INDEX] - loopCnt,0,999);
         isCalcOnPause = true;
     }
 }

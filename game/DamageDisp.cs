@@ -135,7 +135,7 @@ public class DamageDisp : MonoBehaviour
 			// ダメージ数が足りない場合は作り出す
 			for (; textAnimCnt < text.Length; textAnimCnt++)
 			{
-				GameObject child_obj = (GameObject)Instantiate (prefab);
+				GameObject child_obj = Instantiate (prefab);
 				child_obj.transform.parent = pool [index].transform;
 				child_obj.transform.localPosition = new Vector3 (
 					textAnimCnt * 24 - padding,
@@ -159,7 +159,7 @@ public class DamageDisp : MonoBehaviour
 			// ない場合は作り出す
 			if (textAnimCnt <= 0)
 			{
-				GameObject child_obj = (GameObject)Instantiate (prefab);
+				GameObject child_obj = Instantiate (prefab);
 				child_obj.transform.SetParent (pool [index].transform);
 				child_obj.transform.localPosition = new Vector3 (0, 0, -0.01f);
 				Text t = child_obj.GetComponentInChildren<Text> ();

@@ -81,7 +81,7 @@ public class DispChara : MonoBehaviour {
                 animCnt = 0;
                 tapAnimTimer = tapAnimTime;
             }
-            GameObject obj = Instantiate(Resources.Load<GameObject>("Prefab/mini_serif")) as GameObject;
+            GameObject obj = Instantiate(Resources.Load<GameObject>("Prefab/mini_serif"));
             obj.transform.position = transform.position;
             obj.transform.SetParent(transform);
         }

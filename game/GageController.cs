@@ -91,7 +91,6 @@ public class GageController : MonoBehaviour
 		this.uiimageGageSurface.fillAmount = gageRate;
 
 		string sprite = string.Empty;
-		sprite = string.Empty;
 		int stage = 0;
 		// Stages 0 and 1 both use icon set 0, and stage N from 2 up uses set N-2.
 		if (App.stage == 0 || App.stage == 1)

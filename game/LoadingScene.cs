@@ -146,7 +146,7 @@ public class LoadingScene : MonoBehaviour {
 				bool isDownload = false;
 
 				if (splitcounter > 0) {
-					isDownload = ServerManager.instance.Download(Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile + "" + "", nowloadFile, "zip", 10f, splitcounter);
+					isDownload = ServerManager.instance.Download(Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile, nowloadFile, "zip", 10f, splitcounter);
 
 
 					if (isDownload) splitcounter--;
@@ -187,7 +187,7 @@ public class LoadingScene : MonoBehaviour {
 					bool isDownloaded = false;
 
 					// Download zip file
-					isDownloaded = ServerManager.instance.Download(Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile + "" + "", nowloadFile, "zip", 10f, splitcounter);
+					isDownloaded = ServerManager.instance.Download(Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile, nowloadFile, "zip", 10f, splitcounter);
 
 
 

@@ -152,7 +152,7 @@ public class SNSManager : MonoBehaviour
         yield return new WaitForSeconds(2f);
         int chip = 0;
         int.TryParse(Server.GetBind("shareChip"),out chip);
-        DialogManager.instance.AddChip(chip, string.Format(string.Format(App.GetLang("get_prod_mes"),chip)));
+        DialogManager.instance.AddChip(chip, string.Format(App.GetLang("get_prod_mes"),chip));
     }
     /// <summary>
     /// The timer starts when the dialog is closed, whatever res is. Any open popup other than a

@@ -535,30 +535,19 @@ public class ServerManager : MonoBehaviour
 
     public static string EncryptRJ256(string prm_key, string prm_iv, string prm_text_to_encrypt){
         
-        string sEncryptedString = prm_text_to_encrypt;
-        
         RijndaelManaged myRijndael = new RijndaelManaged();
         myRijndael.Padding = PaddingMode.Zeros;
         myRijndael.Mode = CipherMode.CBC;
         myRijndael.KeySize = 256;
         myRijndael.BlockSize = 256;
         
-        byte[] key;
-        byte[] iv;
-        
         byte[] encrypted;
         
         byte[] toEncryptedArray;
         
-        byte[] key2 = new byte[0];
-        byte[] iv2 = new byte[0];
-        
-        key2 = Encoding.UTF8.GetBytes(prm_key);
-        iv2 = Encoding.UTF8.GetBytes(prm_iv);
-        
         //Set secret key For myRijndael object
-        key = key2;
-        iv = iv2;
+        byte[] key = Encoding.UTF8.GetBytes(prm_key);
+        byte[] iv = Encoding.UTF8.GetBytes(prm_iv);
         
         ICryptoTransform encryptor = myRijndael.CreateEncryptor(key, iv);
         
@@ -566,7 +555,7 @@ public class ServerManager : MonoBehaviour
         CryptoStream csEncrypt = new CryptoStream(  msEncrypt,
                                 encryptor, CryptoStreamMode.Write);
                                 
-        toEncryptedArray = Encoding.UTF8.GetBytes (sEncryptedString);
+        toEncryptedArray = Encoding.UTF8.GetBytes (prm_text_to_encrypt);
         
         csEncrypt.Write(toEncryptedArray, 0, toEncryptedArray.Length);
         csEncrypt.FlushFinalBlock();

@@ -79,7 +79,7 @@ public class SoundManager : MonoBehaviour
             }else{
 
                 soundAmountSize += www.bytesDownloaded;
-                AudioClip clip = (AudioClip)www.GetAudioClip( false , true );
+                AudioClip clip = www.GetAudioClip( false , true );
                 clip.name = path;
                 clips[path] = clip;
                 

@@ -42,6 +42,6 @@ public class TitleScreen : MonoBehaviour
 
         // Alpha drops by one third per second, so after the two-second lifetime it is about 0.33,
         // not zero, when the object is destroyed.
-        sr.color = new Color(1f, 1f, 1f, (a - timer / 3) / 1);
+        sr.color = new Color(1f, 1f, 1f, a - timer / 3);
     }
 }

@@ -33,13 +33,13 @@ namespace VelriNex
         /// </summary>
         public static GameObject CreateGameObject( string path, string name, Transform parent = null )
         {
-            GameObject prefab = (GameObject)Resources.Load<GameObject>(path);
+            GameObject prefab = Resources.Load<GameObject>(path);
             if(prefab == null)
             {
                 Debug.Log("Not Found Prefab :" + path);
                 return prefab;
             }
-            GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab);
             obj.name = name;
             if(parent != null)
             {
@@ -54,7 +54,7 @@ namespace VelriNex
         /// </summary>
         public static GameObject CreatePopup( string path, string name, Transform parent = null, bool isOverWrite = false )
         {
-            GameObject prefab = (GameObject)Resources.Load<GameObject>(path);
+            GameObject prefab = Resources.Load<GameObject>(path);
             if(prefab == null)
             {
                 Debug.Log("Not Found Prefab :" + path);
@@ -72,7 +72,7 @@ namespace VelriNex
                 }
             }
 
-            GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab);
             obj.name = name;
             if(parent != null)
             {
@@ -88,12 +88,12 @@ namespace VelriNex
         /// </summary>
         public static GameObject CreateStoryPopup(string text, Transform parent = null, int page = 1)
         {
-            GameObject prefab = (GameObject)Resources.Load<GameObject>("Prefab/StoryPopup");
+            GameObject prefab = Resources.Load<GameObject>("Prefab/StoryPopup");
             if(App.nowPopupObj)
             {
                 GameObject.Destroy(App.nowPopupObj);
             }
-            GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab);
             obj.name = "StoryPopup";
             if(parent != null)
             {
@@ -129,7 +129,7 @@ namespace VelriNex
 
             string path = "Prefab/SimplePopup_"+type;
             string name = "SimplePopup";
-            GameObject prefab = (GameObject)Resources.Load<GameObject>(path);
+            GameObject prefab = Resources.Load<GameObject>(path);
             if(prefab == null)
             {
                 Debug.Log("Not Found Prefab :" + path);
@@ -141,7 +141,7 @@ namespace VelriNex
                 GameObject.Destroy(App.nowPopupObj);
             }
 
-            GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab);
             obj.name = name;
 
             App.nowPopupObj = obj;
@@ -214,7 +214,7 @@ namespace VelriNex
 
         public static GameObject CreateWindow(string path, string name, Transform parent = null, bool isOverWrite = false)
         {
-            GameObject prefab = (GameObject)Resources.Load<GameObject>(path);
+            GameObject prefab = Resources.Load<GameObject>(path);
             if(prefab == null)
             {
                 Debug.Log("Not Found Prefab :" + path);
@@ -232,7 +232,7 @@ namespace VelriNex
                 }
             }
 
-            GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab);
             obj.name = name;
             if(parent != null)
             {
