@@ -11,7 +11,7 @@ public class Console : MonoBehaviour
 	public const int SIZE_KB = 1024;
 	public const int SIZE_MB = 1048576;
 
-    Text TM;
+    Text uitext;
 
     int fpsCnt = 0;
     float fps = 0;
@@ -40,7 +40,7 @@ public class Console : MonoBehaviour
 
     void Start()
     {
-        TM = GetComponent<Text>();
+        uitext = GetComponent<Text>();
 
         fpsCnt = 0;
         fps = 0;
@@ -87,7 +87,7 @@ public class Console : MonoBehaviour
 		data.AppendLine("");
 		data.AppendLine("");
 
-		TM.text = data.ToString();
+		uitext.text = data.ToString();
 	}
 
 	private void profileStatus()

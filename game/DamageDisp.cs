@@ -117,16 +117,16 @@ public class DamageDisp : MonoBehaviour
 		{
 			// A reused slot keeps its digit children. As many as the text needs are set and centred
 			// again, and any extras are removed.
-			foreach (Transform childa in pool[index].transform)
+			foreach (Transform child in pool[index].transform)
 			{
 				if (textAnimCnt >= text.Length)
 				{
-					Destroy (childa.gameObject);
+					Destroy (child.gameObject);
 					continue;
 				}
 				
-				childa.localPosition = new Vector3 (textAnimCnt * 24 - padding, 0, -0.01f);
-				SpriteRenderer sr = childa.GetComponent<SpriteRenderer> ();
+				child.localPosition = new Vector3 (textAnimCnt * 24 - padding, 0, -0.01f);
+				SpriteRenderer sr = child.GetComponent<SpriteRenderer> ();
 				sr.sprite = Util.GetSprite (
 					"ui/tap_" + text [textAnimCnt] + ".png", Util.center, false);
 				sr.color = new Color (1f, 1f, 1f, 1f);
@@ -150,10 +150,10 @@ public class DamageDisp : MonoBehaviour
 		else if (prefab.name == "DamageDispText")
 		{
 			// 存在しているオブジェクトの初期化
-			foreach (Transform childa in pool[index].transform)
+			foreach (Transform child in pool[index].transform)
 			{
 				textAnimCnt++;
-				Text t = childa.GetComponentInChildren<Text> ();
+				Text t = child.GetComponentInChildren<Text> ();
 				t.text = text;
 			}
 			// ない場合は作り出す

@@ -6,7 +6,7 @@ using VelriNex;
 public class EffectGetAnger : MonoBehaviour
 {
 
-	private Image sr;
+	private Image uiimage;
 	/// <summary>
 	/// The sprite arrays are static, so they load once and are shared by every instance.
 	/// </summary>
@@ -24,7 +24,7 @@ public class EffectGetAnger : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		sr = GetComponent<Image> ();
+		uiimage = GetComponent<Image> ();
 		if (sprites == null)
 		{
 			sprites = Resources.LoadAll<Sprite> ("Image/effect/get_anger_effect");
@@ -33,7 +33,7 @@ public class EffectGetAnger : MonoBehaviour
 		{
 			disappears = Resources.LoadAll<Sprite> ("Image/effect/disappear_anger_effect");
 		}
-		sr.sprite = sprites [0];
+		uiimage.sprite = sprites [0];
 	}
 
 	public void Init (float _sx, float _sy, float _gx, float _gy)
@@ -94,7 +94,7 @@ public class EffectGetAnger : MonoBehaviour
 				{
 					animCnt = 0;
 				}
-				sr.sprite = sprites [animCnt];
+				uiimage.sprite = sprites [animCnt];
 			}
 		}
 	}
@@ -110,7 +110,7 @@ public class EffectGetAnger : MonoBehaviour
 		transform.SetParent (App.effectDisappearCollector.transform);
 		while (animCnt < disappears.Length)
 		{
-			sr.sprite = disappears [animCnt];
+			uiimage.sprite = disappears [animCnt];
 			yield return new WaitForSeconds (0.02f);
 			++animCnt;
 		}

@@ -10,18 +10,18 @@ public class GameRoot : MonoBehaviour {
 
 	bool isGameRoot = false;
 	//csvスクリプト
-	delegate void SomeLoader (string text);
+	delegate void CSVLoader (string text);
 	//サーバーサイドのタイミング
 	float timerAutoSave;
 	float timerEnemy;
 	int showingSerifNum;
 	int[] omoide;
-	Dictionary<string, SomeLoader> load;
+	Dictionary<string, CSVLoader> load;
 	Sprite meiwaku_icon;
 	float tapClockWaitTimer;
 	public int debugStoryPage;
 	public int debugStoryPageMax;
-	public int debugHithStoryPage;
+	public int debugHighStoryPage;
 	int stage = 1;
 	float tapClockWaitTime = 0.2f;
 	//main初期化
@@ -38,10 +38,10 @@ public class GameRoot : MonoBehaviour {
 		string text = string.Empty;
 		//配置したいtableリスト
 		string[] table = new string[] { "tableItem","tableProd","tableGoal","tableEnemy","tableSimplePopup","tableLevelDesign","tableSubStory" };
-		load = new Dictionary<string, SomeLoader>();
+		load = new Dictionary<string, CSVLoader>();
 		load.Add(table[0],LoadItemCSV);
 		load.Add(table[1],LoadProdCSV);
-		load.Add(table[2],LoadFloorCSV);
+		load.Add(table[2],LoadGoalCSV);
 		load.Add(table[3],LoadEnemyCSV);
 		load.Add(table[4],LoadSimplePopupCSV);
 		load.Add(table[5],LoadLevelDesignCSV);
@@ -226,7 +226,7 @@ public class GameRoot : MonoBehaviour {
 		}
 	}
 	
-	void LoadFloorCSV (string csv) {
+	void LoadGoalCSV (string csv) {
 		
 		string[] lines = csv.Replace("\r",string.Empty).Split("\n"[0]);
 		
@@ -565,7 +565,7 @@ public class GameRoot : MonoBehaviour {
 
 		debugStoryPage = VelriNex.App.storyPage;
 		debugStoryPageMax = VelriNex.App.StoryPageMAX;
-		debugHithStoryPage = VelriNex.App.highStoryPage;
+		debugHighStoryPage = VelriNex.App.highStoryPage;
 
 		UpdateEnemyDamage();
 

@@ -93,11 +93,11 @@ public class LoadingScene : MonoBehaviour {
 
 		// Maps progress 0..1 to hearts lit: 0 gives 1, 0.5 gives 4, 1.0 gives 8, so at least one
 		// heart always shows.
-		int gagergb = (int)(ServerManager.instance.progress * 700f) / 100 + 1;
+		int heartCnt = (int)(ServerManager.instance.progress * 700f) / 100 + 1;
 
 		for (int i = 1; i <= 8; i++) {
 
-			if (i > gagergb)
+			if (i > heartCnt)
 				obj["load_gageheart" + i].SetActive(false);
 			else
 				obj["load_gageheart" + i].SetActive(true);

@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using VelriNex;
 
 public class MiniMonoBehaviour : MonoBehaviour {
-    delegate void Commando();
+    delegate void Command();
     delegate void Operator();
 
 	[Multiline(5)]
@@ -16,7 +16,7 @@ public class MiniMonoBehaviour : MonoBehaviour {
 	[Multiline(5)]
 	public string clickUpdateProgram;
 
-	Dictionary<string, Commando> map;
+	Dictionary<string, Command> map;
 	Dictionary<string, Operator> op;
 
 	public string[][] token;
@@ -54,7 +54,7 @@ public class MiniMonoBehaviour : MonoBehaviour {
 
 	void Start() {
 		if (!App.isInit) App.Init();
-		map = new Dictionary<string, Commando>();
+		map = new Dictionary<string, Command>();
 		op = new Dictionary<string, Operator>();
 		uitext = GetComponent<Text>();
 		uiimage = GetComponent<Image>();

@@ -8,19 +8,19 @@ using VelriNex;
 /// </summary>
 public class OmoideScreenBGChanger : MonoBehaviour
 {
-	Image anim;
+	Image uiimage;
 	bool isChange = false;
 	int popupID = 0;
 
 	// Use this for initialization
 	void Start()
 	{
-		anim = GetComponent<Image>();
+		uiimage = GetComponent<Image>();
 		// Opens on the current stage's event and always starts on the "_0" image.
 		App.selectOmoideID = App.stage;
 		App.isDestroyedBGChange = false;
 
-		anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
+		uiimage.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
 		}
 
 	// Update is called once per frame
@@ -29,7 +29,7 @@ public class OmoideScreenBGChanger : MonoBehaviour
 		// popupID starts at 0, so the first Update reloads the image once even though Start
 		// already set it.
 		if(popupID != App.selectOmoideID){
-			anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_{1}", App.selectOmoideID, isChange ? 1 : 0));
+			uiimage.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_{1}", App.selectOmoideID, isChange ? 1 : 0));
 			popupID = App.selectOmoideID;
 		}
 
@@ -37,10 +37,10 @@ public class OmoideScreenBGChanger : MonoBehaviour
 		// then loads the other one.
 		if(isChange != App.isDestroyedBGChange){
 			if (isChange == false && App.isDestroyedBGChange == true) {
-				anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_1", App.selectOmoideID));
+				uiimage.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_1", App.selectOmoideID));
 			}
 			else {
-				anim.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
+				uiimage.sprite = Resources.Load<Sprite>(string.Format("Image/event_image/event_image_{0:D2}_0", App.selectOmoideID));
 			}
 			isChange = App.isDestroyedBGChange;
 		}

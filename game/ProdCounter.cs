@@ -14,7 +14,7 @@ public class ProdCounter : MonoBehaviour
 	private decimal prod;
 	private bool isEnemyEntry;
 
-	private Text tm;
+	private Text uitext;
 
 	/// <summary>
 	/// 初期化
@@ -23,7 +23,7 @@ public class ProdCounter : MonoBehaviour
 	{
 		this.prod = App.prod;
 		this.isEnemyEntry = App.isEnemyExist;
-		tm = GetComponent<Text> ();
+		uitext = GetComponent<Text> ();
 		// Both text and colour are set at start, so the display is correct before any change
 		// happens.
 		UpdateProdCounter ();
@@ -56,7 +56,7 @@ public class ProdCounter : MonoBehaviour
 	private void UpdateProdCounter ()
 	{
 		// The cast to int drops the fraction. For example, 12.9 shows as ￥12.
-		this.tm.text = "￥" + (int)this.prod;
+		this.uitext.text = "￥" + (int)this.prod;
 	}
 
 	/// <summary>
@@ -67,11 +67,11 @@ public class ProdCounter : MonoBehaviour
 		if (this.isEnemyEntry)
 		{
 			// Red while an enemy is present, otherwise black.
-			this.tm.color = new Color (1, 0, 0, 1);
+			this.uitext.color = new Color (1, 0, 0, 1);
 		}
 		else
 		{
-			this.tm.color = new Color (0, 0, 0, 1);
+			this.uitext.color = new Color (0, 0, 0, 1);
 		}
 	}
 }

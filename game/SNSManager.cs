@@ -218,12 +218,12 @@ public class SNSManager : MonoBehaviour
         if (string.IsNullOrEmpty (imagePath)) 
 		{
 			string target = "text";
-			string messaage = text;
+			string message = text;
 			if (!string.IsNullOrEmpty (url)) 
 			{
-				messaage += " - " + url;
+				message += " - " + url;
 			}
-			String uri = String.Format ("line://msg/{0}/{1}", target, Uri.EscapeDataString (messaage));
+			String uri = String.Format ("line://msg/{0}/{1}", target, Uri.EscapeDataString (message));
 			Application.OpenURL (uri);
 		} 
 		else

@@ -25,7 +25,7 @@ public class ServerManager : MonoBehaviour
     public string igaworks_appkey = string.Empty;
     public string igaworks_hashkey = string.Empty;
 
-	private string sKy = "REPLACE_WITH_32_CHARACTER_KEY___";
+	private string sKey = "REPLACE_WITH_32_CHARACTER_KEY___";
     private string sIV = "REPLACE_WITH_32_CHARACTER_IV____";
 
 	private string filename;
@@ -71,7 +71,7 @@ public class ServerManager : MonoBehaviour
         progress = 0;
 
         uid = SystemInfo.deviceUniqueIdentifier;
-        pass = EncryptRJ256(sKy, sIV, uid);
+        pass = EncryptRJ256(sKey, sIV, uid);
         device = SystemInfo.operatingSystem;
 
         Directory.CreateDirectory( Application.persistentDataPath + "/Img");
@@ -288,7 +288,7 @@ public class ServerManager : MonoBehaviour
         int tapPoints = App.stockTapPoints;
         App.stockTapPoints = 0;
 
-		string key = EncryptRJ256(sKy,sIV,uid+pass+ time + "sylaria");
+		string key = EncryptRJ256(sKey,sIV,uid+pass+ time + "sylaria");
         WWWForm form = new WWWForm();
 
         form.AddField("uid" , uid);
@@ -349,7 +349,7 @@ public class ServerManager : MonoBehaviour
 
         isLock = true;
  
-        string key = EncryptRJ256(sKy,sIV,uid+pass+ time + "sylaria");
+        string key = EncryptRJ256(sKey,sIV,uid+pass+ time + "sylaria");
 
         WWWForm form = new WWWForm();
         
@@ -420,20 +420,20 @@ public class ServerManager : MonoBehaviour
         int callLimit = 0;
         int.TryParse(Server.GetBind("limitShare_limit") , out callLimit);
 
-        long a = 0;
-        long b = 0;
-        long.TryParse(UNIX_EPOCH.AddSeconds( nowTime ).ToString( Server.GetBind("limitShare_diff")) , out a );
-        long.TryParse(UNIX_EPOCH.AddSeconds( oldTime ).ToString( Server.GetBind("limitShare_diff")) , out b );
+        long nowPeriod = 0;
+        long oldPeriod = 0;
+        long.TryParse(UNIX_EPOCH.AddSeconds( nowTime ).ToString( Server.GetBind("limitShare_diff")) , out nowPeriod );
+        long.TryParse(UNIX_EPOCH.AddSeconds( oldTime ).ToString( Server.GetBind("limitShare_diff")) , out oldPeriod );
 
-        if( a == 0 || b == 0 ){
+        if( nowPeriod == 0 || oldPeriod == 0 ){
             Debug.Log("データの取得に失敗");
             callback(false);
             yield break;
         }
 
 
-        Debug.Log("a:" + a + "/b:" + b + string.Empty );
-        if( a >= b ){
+        Debug.Log("nowPeriod:" + nowPeriod + "/oldPeriod:" + oldPeriod + string.Empty );
+        if( nowPeriod >= oldPeriod ){
           nowCallCnt = 0;
         }
 

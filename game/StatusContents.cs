@@ -150,8 +150,8 @@ public class StatusContents : MonoBehaviour
 		}
 
 		GameObject rowSubStory = transform.FindDeep("RowSubStory");
-		GameObject test = rowSubStory.transform.FindDeep("Image" + i);
-		if (test != null) {
+		GameObject subStoryObj = rowSubStory.transform.FindDeep("Image" + i);
+		if (subStoryObj != null) {
 			var btn2 = rowSubStory.transform.FindDeep("Image" + i).GetComponent<Button>();
 			if (btn2.onClick.GetPersistentEventCount() == 0) {
 				btn2.onClick.RemoveAllListeners();

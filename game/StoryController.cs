@@ -283,7 +283,7 @@ public class StoryController : MonoBehaviour
 		{
 
 
-			yield return StartCoroutine(CommangMesBox(parse));
+			yield return StartCoroutine(CommandMesBox(parse));
 
 		}
 		else if (command["[fukidasi]"])
@@ -470,7 +470,7 @@ public class StoryController : MonoBehaviour
 	}
 
 	//メッセージボックスの大きさなどを変更しよう
-	IEnumerator CommangMesBox(string src)
+	IEnumerator CommandMesBox(string src)
 	{
 		string[] datas = src.Split("|"[0]);
 

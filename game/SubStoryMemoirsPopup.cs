@@ -8,7 +8,7 @@ public class SubStoryMemoirsPopup : MonoBehaviour
     void Start()
     {
         GameObject textobj = transform.FindDeep("Text").gameObject;
-        UnityEngine.UI.Text obj2d = textobj.GetComponent< UnityEngine.UI.Text >();
+        UnityEngine.UI.Text uitext = textobj.GetComponent< UnityEngine.UI.Text >();
 
         // Zero means no story selected, and OnClose resets it to that. IDs are 1-based in
         // storyTexts.
@@ -22,7 +22,7 @@ public class SubStoryMemoirsPopup : MonoBehaviour
             sb.Append(str + System.Environment.NewLine + System.Environment.NewLine);
         }
 
-        obj2d.text = sb.ToString();
+        uitext.text = sb.ToString();
     }
 
     public void OnClose()

@@ -44,13 +44,13 @@ public static class Zipper
                     Array.Copy(data, 0, array_data , array_end , data.Length);
             }
 
-            string mon = dirname + "/" + filename + ".zip";
-            Debug.Log(mon);
-            File.WriteAllBytes(mon, array_data);
+            string zipPath = dirname + "/" + filename + ".zip";
+            Debug.Log(zipPath);
+            File.WriteAllBytes(zipPath, array_data);
 
             Debug.Log("Write Success");
 
-                ZipUtil.Unzip(mon , Application.persistentDataPath );
+                ZipUtil.Unzip(zipPath , Application.persistentDataPath );
 
                 for(int i = 0 ; i < splitcnt ; i++){
                     string split_file = string.Format( dirname + "/" + filename + "_{0}.downloadfile" , i+1  );
