@@ -25,7 +25,6 @@ public class SceneJobTests
     static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
     static string Text(string name) { return Get<Text>(name).text; }
 
-    // J4
     [Fact]
     public void AutosavePauseAndQuitKeepWhatTheNextStartRestores()
     {
@@ -51,7 +50,6 @@ public class SceneJobTests
         Assert.Equal("Hana, Jr.", App.username);
     }
 
-    // J6
     [Fact]
     public void EnemyComesAfterBombspanDrainsProdAndLeavesWithTheDamageLogged()
     {
@@ -104,7 +102,6 @@ public class SceneJobTests
         Assert.True(App.isEnemyExist);
     }
 
-    // J5, J8
     [Fact]
     public void TappedProductsSellAtHomeOneASecondPassSaveUpSalesAndStopAtTheGoalAndForAnEnemy()
     {
@@ -133,7 +130,6 @@ public class SceneJobTests
         Assert.Equal(5, App.tapGage);
     }
 
-    // J9
     [Fact]
     public void WeaponBuyStopsAtTheLimitRefusedBuysPlayNotBuyAndABoostBuyStartsTheBoost()
     {
@@ -175,7 +171,6 @@ public class SceneJobTests
         Assert.False(Get<Button>("bt_boost").interactable);
     }
 
-    // J10
     [Fact]
     public void CaptureSharesThroughTwitterAndStartsTheSpreadBoost()
     {
@@ -236,7 +231,6 @@ public class SceneJobTests
         Assert.Equal(25, User.chip);
     }
 
-    // J12
     [Fact]
     public void AStatusRowClickLocksTheRowsUntilThePopupItOpenedHasClosed()
     {
@@ -294,7 +288,6 @@ public class SceneJobTests
         Assert.Equal(App.chara[0][8] + nl, Text("text_desc"));
     }
 
-    // J13
     [Fact]
     public void StageClearAdvancesTheStageAndNextLoadsTheEventCgThenTheStory()
     {
@@ -342,7 +335,6 @@ public class SceneJobTests
         Assert.Equal(1, App.cntLookedStory[10] & App.cntLookedStory[11]);
     }
 
-    // J15
     [Fact]
     public void BgmFollowsTheStateAndClipFilesPlayFromPersistentData()
     {
@@ -377,7 +369,6 @@ public class SceneJobTests
         Assert.Equal(0, all.Count(a => a.clip != null && a.clip.name == "se.wav"));
     }
 
-    // J17
     [Fact]
     public void BannerStartsAndRaisesReceiveSuccessThroughTheJavaProxy()
     {
@@ -392,7 +383,6 @@ public class SceneJobTests
         Assert.Equal(1, received);
     }
 
-    // J18
     [Fact]
     public void SmallDisplaysShowExpBoostTimeDamageNumbersAndConsole()
     {
